@@ -11,7 +11,6 @@ namespace PreProcessorAddon
 
         public string GetConditionLine(string line, ConditionEnum conditionType)
         {
-            string condition = "";
             string conditionSubString = line.Trim();
 
             conditionSubString = ConditionHelper.GetConditionSubString(conditionSubString, conditionType);
@@ -23,7 +22,7 @@ namespace PreProcessorAddon
             conditionSubString = conditionSubString.Split(':')[0].Trim();
 
 
-            return condition;
+            return conditionSubString;
         }
 
         public static string GetConditionSubString(string input, ConditionEnum conditionType)

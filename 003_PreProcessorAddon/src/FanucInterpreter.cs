@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Media.Media3D;
-using UX.Shared.Interfaces;
 using VisualComponents.Create3D;
 
 namespace PreProcessorAddon

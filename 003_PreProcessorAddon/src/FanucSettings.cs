@@ -1,9 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Create3D.Shared.UX.Interfaces;
-using ISetting = Create3D.Shared.UX.Interfaces.ISetting;
-using Setting = Create3D.Shared.UX.Setting;
-using IRobotLanguageSettings = Create3D.Shared.UX.Features.Robots.IRobotLanguageSettings;
 namespace PreProcessorAddon
 {
     /// <summary>

@@ -1,4 +1,3 @@
-using UX.Shared.Model.Feature.RobotLanguages.Interfaces;
 
 namespace PreProcessorAddon
 {

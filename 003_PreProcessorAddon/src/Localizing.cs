@@ -19,7 +19,7 @@ namespace PreProcessorAddon
                 Thread.CurrentThread.CurrentUICulture = new CultureInfo(CultureInfo.GetCultureInfo("EN-us").LCID);
             }
 
-            LocalizedString.Init("UX.PreProcessorAddon", "PreProcessorAddon.Localizing.");
+            LocalizedString.Init("UX.PreProcessorAddon", "PreProcessorAddon.Localizing.", null, null);
         }
     }
 }

@@ -651,6 +651,7 @@ namespace PreProcessorAddon
             }
             else if (statementType == StatementType.IWhileStatement)
             {
+                var outerWhileIsActive = whileIsActive;
                 whileIsActive = true;
                 Type type = StatementToInputType.GetInputType(statementType);
                 scope.AddStatement(type);
@@ -661,7 +662,7 @@ namespace PreProcessorAddon
                 {
                     AddStatement(innerStatement, (addedStatement as IWhileStatement), robotProgramData);
                 }
-                whileIsActive = false;
+                whileIsActive = outerWhileIsActive;
             }
             else if (statementType == StatementType.IIfStatement)
             {

@@ -55,7 +55,7 @@ namespace PreProcessorAddon
             {
                 return returnType;
             }
-            else if(Regex.Match(value, @"[0-9]+.+[0-9]+").Success)
+            else if(Regex.Match(value, @"[0-9]+\.[0-9]+").Success)
             {
                 returnType = "double";
             }

@@ -1,4 +1,3 @@
-using Lanlarel.Controls.RobotControl.DTOs;
 using Lanlarel.Localize;
 using System;
 

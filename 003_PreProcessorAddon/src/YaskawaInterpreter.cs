@@ -55,7 +55,7 @@ namespace PreProcessorAddon
                 foreach (var different in other)
                 {
                     if (different.FullName.ToLower().EndsWith(".jbi"))
-                        otherIsOk = ExtractFiles(different.FullName, false);
+                        otherIsOk &= ExtractFiles(different.FullName, false);
                 }
 
                 if (!mainIsOk || !otherIsOk)
@@ -411,9 +411,11 @@ namespace PreProcessorAddon
                                 break;
                             }
                         }
-                    // END and program definition lines carry no action and are dropped.
+                    // END and program definition lines carry no action and are dropped. The main
+                    // job's END ends the top-level walk, so the other jobs are only read by calls.
                     case StatementType.IEndStatement:
                         {
+                            if (string.IsNullOrEmpty(nameOfRoutine)) instructionCount = numberOfInstructions;
                             break;
                         }
                     case StatementType.IEndWhileIf:
@@ -424,7 +426,7 @@ namespace PreProcessorAddon
                         }
                     case StatementType.ISetToolStatement:
                         {
-                            item.StatementType = StatementType.ISetBaseStatement;
+                            item.StatementType = StatementType.ISetToolStatement;
                             item.Instruction = tempStatements[instructionCount].Instruction.Trim();
                             var instr = tempStatements[instructionCount].Instruction;
                             var toolSplit = instr.Split(new char[] { ' ' });
