@@ -13,11 +13,13 @@ namespace PreProcessorAddon.Tests
     {
         /// <summary>
         /// Copies Samples/vendor/kind to a new folder whose path holds no dot, as the interpreters
-        /// cut file names at '.', and parses numbers under the invariant culture.
+        /// cut file names at '.', parses numbers under the invariant culture and starts the
+        /// add-on's texts as the panel does.
         /// </summary>
         internal static string Folder(string vendor, string kind)
         {
             Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
+            Localizing.InitializeLocalizing();
             var source = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Samples", vendor, kind);
             var target = Path.Combine(Path.GetTempPath(), "ppa" + Guid.NewGuid().ToString("N"), vendor + kind);
             Directory.CreateDirectory(target);

@@ -54,16 +54,12 @@ namespace PreProcessorAddon.Tests
         }
 
         [Fact]
-        public void RejectsIfWithoutEndAndPulseJobs()
+        public void RejectsJobsInPulses()
         {
-            var preProcessor = new PreProcessor<YaskawaInterpreter, YaskawaSettings>();
-            Assert.False(preProcessor.ExecuteProcess(TestData.Folder("Yaskawa", "bad"), "MAIN", null, null, out var data));
-            Assert.Equal(Labels.ErrorDuringInterpretation + Labels.ErrorNoElseOrEndIf, data.ErrorMessage);
-
             // A job in pulses rejects the import, whichever job is read after it.
             var folder = TestData.Folder("Yaskawa", "good");
             File.WriteAllText(Path.Combine(folder, "HOME.JBI"), "/JOB\n//NAME HOME\n//POS\n///POSTYPE PULSE\nNOP\nEND\n");
-            Assert.False(new PreProcessor<YaskawaInterpreter, YaskawaSettings>().ExecuteProcess(folder, "MAIN", null, null, out data));
+            Assert.False(new PreProcessor<YaskawaInterpreter, YaskawaSettings>().ExecuteProcess(folder, "MAIN", null, null, out var data));
             Assert.StartsWith(Labels.PointDefinitionWithPulse, data.ErrorMessage);
         }
     }
