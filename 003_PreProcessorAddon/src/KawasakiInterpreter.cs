@@ -692,9 +692,8 @@ namespace PreProcessorAddon
                     case StatementType.IWaitDigitalInputStatement:
                         string waitInstruction = inputList[i].Instruction.Trim();
                         var splitWait = waitInstruction.Split(';')[0];
-                        // Substring(5) drops the first five characters. Tokens are not trimmed
-                        // before the '-' test, so a '-' must directly follow the comma to mean
-                        // "false". An empty token makes int.Parse throw.
+                        // Substring(5) drops the first five characters. A token starting with '-'
+                        // means "false". An empty token makes int.Parse throw.
                         var splitWaitPorts = splitWait.Substring(5).Trim();
 
                         var splitWaitPortsList = splitWaitPorts.Split(',');
@@ -704,10 +703,10 @@ namespace PreProcessorAddon
                             tmpWaitStatement.StatementType = StatementType.IWaitDigitalInputStatement;
                             string stateOfPort = "true";
                             int port = 0;
-                            if (sp.StartsWith("-"))
+                            if (sp.Trim().StartsWith("-"))
                             {
                                 stateOfPort = "false";
-                                port = int.Parse(sp.Substring(1));
+                                port = int.Parse(sp.Trim().Substring(1));
                             }
                             else
                             {
@@ -798,12 +797,12 @@ namespace PreProcessorAddon
                         break;
                     case StatementType.IProgDef:
                         // Only the first header names the main routine. Substring(9) drops
-                        // ".PROGRAM " (eight characters plus the space) and only the ends are
-                        // trimmed, so ".PROGRAM main( )" gives "main( )".
+                        // ".PROGRAM " (eight characters plus the space), and the text from '(' on
+                        // is cut off.
                         if (!programDefStarted)
                         {
                             //read out the main program name (.PROGRAM main( ) -> main
-                            this.RobotProgramData.MainRoutine.Header = inputList[i].Instruction.Substring(9).Trim();
+                            this.RobotProgramData.MainRoutine.Header = inputList[i].Instruction.Substring(9).Split('(')[0].Trim();
                             programDefStarted = true;
                         }
                         else
@@ -890,16 +889,14 @@ namespace PreProcessorAddon
 
                             line.StatementType = StatementType.ICommentStatement;
                             line.Instruction = tmpDefHome;
-                            // The original input statement is emitted with its own type. The type
-                            // and text set on line just above are not used.
-                            returnList.Add(inputList[i]);
+                            returnList.Add(line);
                         }
 
                         else if (tmpDefHome.Contains("#HERE"))
                         {
                             // no need to do any sort of thing -> keep as comment
                             line.StatementType = StatementType.ICommentStatement;
-                            returnList.Add(inputList[i]);
+                            returnList.Add(line);
                         }
 
                         break;
@@ -1493,8 +1490,8 @@ namespace PreProcessorAddon
         }
 
         /// <summary>
-        /// A nested WHILE or IF raises the depth and each END lowers it. The first END met at depth
-        /// 0 closes the loop. Returns -1 if there is none.
+        /// A nested WHILE raises the depth and each END lowers it; IFs are already folded with their
+        /// END by the if pass. The first END met at depth 0 closes the loop. Returns -1 if there is none.
         /// </summary>
         public int SearchForEndWhile(List<Statement> listToSearch, int startIndex)
         {
@@ -1515,9 +1512,9 @@ namespace PreProcessorAddon
                         cntOfEndIfInInnerState--;
                     }
                 }
-                else if (listToSearch[i].StatementType == StatementType.IWhileStatement || listToSearch[i].StatementType == StatementType.IIfStatement)
+                else if (listToSearch[i].StatementType == StatementType.IWhileStatement)
                 {
-                    // inner while or inner if has a end
+                    // inner while has a end
                     cntOfEndIfInInnerState++;
                 }
             }
