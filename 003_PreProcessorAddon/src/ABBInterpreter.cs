@@ -332,7 +332,7 @@ namespace PreProcessorAddon
                         break;
                     case StatementType.IPrintStatement:
                         string content = inputStatements[i].Instruction;
-                        var cont = content.Split(' ');
+                        var cont = content.Split(new[] { ' ' }, 2);
                         if (cont.Count() > 1)
                         {
                             var c = cont[1];
@@ -990,11 +990,12 @@ namespace PreProcessorAddon
                         point.Z = double.Parse(pos[2]);
                     }
                     var orient = posOreintPart[4].Split(',');
-                    if (orient.Count() > 2)
+                    if (orient.Count() > 3)
                     {
                         point.Qx = double.Parse(orient[0]);
                         point.Qy = double.Parse(orient[1]);
                         point.Qz = double.Parse(orient[2]);
+                        point.Qw = double.Parse(orient[3]);
                     }
 
                     //configuration
