@@ -318,26 +318,26 @@ namespace PreProcessorAddon
                                 oneMotionPoint.ACC = double.Parse(accValue);
                             }
                         }
+                    }
 
-                        //For the motions
-                        if (type == StatementType.IJointMotionStatement)
-                        {
-                            oneMotionPoint.E1 = double.Parse(positionInPipes[0]);
-                            oneMotionPoint.E2 = double.Parse(positionInPipes[1]);
-                            oneMotionPoint.E3 = double.Parse(positionInPipes[2]);
-                            oneMotionPoint.E4 = double.Parse(positionInPipes[3]);
-                            oneMotionPoint.E5 = double.Parse(positionInPipes[4]);
-                            oneMotionPoint.E6 = double.Parse(positionInPipes[5]);
-                        }
-                        else
-                        {
-                            oneMotionPoint.X = double.Parse(positionInPipes[0]);
-                            oneMotionPoint.Y = double.Parse(positionInPipes[1]);
-                            oneMotionPoint.Z = double.Parse(positionInPipes[2]);
-                            oneMotionPoint.Qx = double.Parse(positionInPipes[3]);
-                            oneMotionPoint.Qy = double.Parse(positionInPipes[4]);
-                            oneMotionPoint.Qz = double.Parse(positionInPipes[5]);
-                        }
+                    //For the motions
+                    if (type == StatementType.IJointMotionStatement)
+                    {
+                        oneMotionPoint.E1 = double.Parse(positionInPipes[0]);
+                        oneMotionPoint.E2 = double.Parse(positionInPipes[1]);
+                        oneMotionPoint.E3 = double.Parse(positionInPipes[2]);
+                        oneMotionPoint.E4 = double.Parse(positionInPipes[3]);
+                        oneMotionPoint.E5 = double.Parse(positionInPipes[4]);
+                        oneMotionPoint.E6 = double.Parse(positionInPipes[5]);
+                    }
+                    else
+                    {
+                        oneMotionPoint.X = double.Parse(positionInPipes[0]);
+                        oneMotionPoint.Y = double.Parse(positionInPipes[1]);
+                        oneMotionPoint.Z = double.Parse(positionInPipes[2]);
+                        oneMotionPoint.Qx = double.Parse(positionInPipes[3]);
+                        oneMotionPoint.Qy = double.Parse(positionInPipes[4]);
+                        oneMotionPoint.Qz = double.Parse(positionInPipes[5]);
                     }
                 }
             }

@@ -41,6 +41,10 @@ namespace PreProcessorAddon
 			{
 				retValue = StatementType.ISynchStatement;
 			}
+			else if (Line.StartsWith("set_configurable_digital_out"))
+			{
+				retValue = StatementType.ISetDigitalOutputStatement;
+			}
 			else if (Line.StartsWith("set_"))
 			{
 				retValue = StatementType.IStatement;
@@ -107,10 +111,6 @@ namespace PreProcessorAddon
 			else if (Line.StartsWith("return"))
 			{
 				retValue = StatementType.IReturnStatement;
-			}
-			else if (Line.StartsWith("set_configurable_digital_out"))
-			{
-				retValue = StatementType.ISetDigitalOutputStatement;
 			}
 			else if (Line.StartsWith("textmsg("))
 			{
