@@ -722,8 +722,8 @@ namespace PreProcessorAddon
                             }
                         }
 
-                        // Looks for a statement whose text is exactly "/PROG " followed by the
-                        // name.
+                        // Looks for a program header whose name, after "/PROG" and its blanks,
+                        // equals the called name.
                         int startIndex = GetStartOfSubRoutineDefinition(subroutineName);
                         if (startIndex == -1)
                         {
@@ -789,7 +789,8 @@ namespace PreProcessorAddon
                     {
                         break;
                     }
-                    // Records the tool name only; no statement is added to the output. Example:
+                    // Adds a set-tool statement, its point named by the number, and records the
+                    // tool name. Example:
                     // "UTOOL_NUM=2 ;" gives "Utool2", and an empty number gives "Utool0". These
                     // names must match the controller tool names that SetMotionStatements and
                     // SetToolStatement look up.
@@ -811,6 +812,7 @@ namespace PreProcessorAddon
 
                             Point toolPoint = new Point();
                             toolPoint.PointName = b;
+                            newStatement.Points.Add(toolPoint);
 
                             string toolName = "Utool" + b;
 
@@ -819,14 +821,15 @@ namespace PreProcessorAddon
                                 UsedTools.Add(toolName);
                             }
                         }
+                        returnStatements.Add(newStatement);
                         break;
                     }
                     case StatementType.ISetBaseStatement:
                     {
                         break;
                     }
-                    // As in the tool case, the statement built here is not added to the output;
-                    // only "Uframe" plus the number is recorded, once, in UsedBases.
+                    // As in the tool case, a set-base statement is added, and "Uframe" plus the
+                    // number is recorded, once, in UsedBases.
                     case StatementType.IMNBaseStatement:
                     {
                         newStatement.StatementType = StatementType.ISetBaseStatement;
@@ -846,6 +849,7 @@ namespace PreProcessorAddon
 
                             Point basePoint = new Point();
                             basePoint.PointName = b;
+                            newStatement.Points.Add(basePoint);
 
                             string baseName = "Uframe" + b;
 
@@ -854,6 +858,7 @@ namespace PreProcessorAddon
                                 UsedBases.Add(baseName);
                             }
                         }
+                        returnStatements.Add(newStatement);
                         break;
                     }
                     case StatementType.IReturnStatement:
@@ -1074,7 +1079,7 @@ namespace PreProcessorAddon
         public int GetStartOfSubRoutineDefinition(string name)
         {
             int returnValue = -1;
-            int ptr = InputStatements.FindIndex(x => x.Instruction == "/PROG " + name);
+            int ptr = InputStatements.FindIndex(x => x.StatementType == StatementType.IProgDef && x.Instruction.Substring(5).Trim() == name);
             if (ptr > -1)
             {
                 returnValue = ptr;

@@ -10,6 +10,9 @@ namespace PreProcessorAddon
         public static StatementType GetStatementType(string Line)
         {
             StatementType result = StatementType.IStatement;
+            // Drops the line number before the ':', as in "   4:  IF ...", so the prefixes below
+            // start at the colon.
+            Line = Line.TrimStart('0', '1', '2', '3', '4', '5', '6', '7', '8', '9');
             if (Line.StartsWith(":  IF"))
             {
                 result = StatementType.IIfStatement;
