@@ -397,7 +397,7 @@ namespace PreProcessorAddon
         /// </summary>
         public void AddPoints(List<string> lines, string folderPath, bool isMain, bool isConfig)
         {
-            for (int i = 0; i < lines.Count() - 1; i++)
+            for (int i = 0; i < lines.Count(); i++)
             {
                 Point newPoint = new Point();
                 string[] wordsInLine;
@@ -476,12 +476,11 @@ namespace PreProcessorAddon
                             newVariable.Name = name;
                             newVariable.Type = type;
                             newVariable.FolderPath = folderPath;
-                            // A non-global declaration is recorded only when its name word carries
-                            // the value, as in "count=5". With spaces around '=', no variable is
-                            // added.
-                            if (wordsInLine[2].Split('=').Count() > 1)
+                            // A declaration is recorded only when its name word carries the value,
+                            // as in "count=5". With spaces around '=', no variable is added.
+                            if (wordsInLine[isGlobal ? 3 : 2].Split('=').Count() > 1)
                             {
-                                string value = wordsInLine[2].Split('=')[1];
+                                string value = wordsInLine[isGlobal ? 3 : 2].Split('=')[1];
                                 if (value.StartsWith("$"))
                                 {
                                     value = value.Substring(1);
@@ -511,6 +510,8 @@ namespace PreProcessorAddon
                             newPoint.PointType = "E6Axis";
                             newPoint.IsConfig = true;
                         }
+                        newPoint.PointName = pointName;
+                        this.PointList.Add(newPoint);
                     }
                 }
             }
@@ -652,6 +653,7 @@ namespace PreProcessorAddon
                                 if (index < 0)
                                 {
                                     this.RobotProgramData.ErrorMessage = Labels.ErrorDuringInterpretation + Labels.ErrorNoEndForSubRoutine;
+                                    return combinedStatementList;
                                 }
                             }
                             break;
@@ -1327,9 +1329,9 @@ namespace PreProcessorAddon
                     bool existsOriginalPoint = false;
                     // Only the first point of each type is used. Points are added in the order
                     // their inner lines name them.
-                    if (statement.Points.Where(x => x.PointType.ToLower() == "e6pos").Any())
+                    if (statement.Points.Where(x => x.PointType.ToLower() == "e6pos" || x.PointType == "E6Axis").Any())
                     {
-                        originalPoint = statement.Points.Where(x => x.PointType.ToLower() == "e6pos").First();
+                        originalPoint = statement.Points.Where(x => x.PointType.ToLower() == "e6pos" || x.PointType == "E6Axis").First();
                         existsOriginalPoint = true;
                     }
 
