@@ -6,30 +6,52 @@ using System.Text;
 
 namespace LumenWorks.Framework.IO.Csv
 {
+    public enum ValueTrimmingOptions
+    {
+        None,
+        UnquotedOnly,
+        QuotedOnly,
+        All
+    }
+
+    public enum ParseErrorAction
+    {
+        ThrowException,
+        AdvanceToNextLine
+    }
+
+    public enum MissingFieldAction
+    {
+        ParseError,
+        ReplaceByEmpty,
+        ReplaceByNull
+    }
+
+    public class MalformedCsvException : Exception
+    {
+        public MalformedCsvException(string message) : base(message)
+        {
+        }
+    }
+
     /// <summary>
-    /// Forward-only reader of delimited records. Empty lines and lines starting with the comment
-    /// character are skipped; a quoted field may contain the delimiter and line breaks. The first
-    /// record (headers, or the first data record) is read on first use, so FieldCount and
-    /// GetFieldHeaders() are known before ReadNextRecord() is called. Disposing the reader
-    /// disposes the underlying TextReader.
+    /// Forward-only reader of one record per line. Empty lines and lines starting with the comment
+    /// character are skipped. Inside quotes the escape character before a quote gives a literal
+    /// quote. The first record (headers, or the first data record) is read on first use, so
+    /// FieldCount is known before ReadNextRecord() is called.
     /// </summary>
     public class CsvReader : IDisposable
     {
         public const char DefaultCommentCharacter = '#';
 
+        private readonly TextReader reader;
         private readonly bool hasHeaders;
         private readonly char delimiter;
         private readonly char quote;
         private readonly char escape;
         private readonly char comment;
         private readonly ValueTrimmingOptions trimmingOptions;
-
-        // Lines given back after a parse error, to be read again before the underlying reader.
-        private readonly List<RawLine> pushedBack = new List<RawLine>();
-
-        private TextReader reader;
-        private long lineNumber;
-        private bool initialized;
+        private bool started;
         private int fieldCount;
         private string[] headers = new string[0];
         private string[] firstRecord;
@@ -38,11 +60,6 @@ namespace LumenWorks.Framework.IO.Csv
         public CsvReader(TextReader reader, bool hasHeaders, char delimiter, char quote, char escape, char comment,
             ValueTrimmingOptions trimmingOptions)
         {
-            if (reader == null)
-            {
-                throw new ArgumentNullException(nameof(reader));
-            }
-
             this.reader = reader;
             this.hasHeaders = hasHeaders;
             this.delimiter = delimiter;
@@ -56,351 +73,159 @@ namespace LumenWorks.Framework.IO.Csv
 
         public MissingFieldAction MissingFieldAction { get; set; } = MissingFieldAction.ParseError;
 
-        /// <summary>
-        /// Number of fields per record, taken from the header record or from the first record;
-        /// 0 for an empty input.
-        /// </summary>
         public int FieldCount
         {
             get
             {
-                EnsureInitialized();
+                Start();
                 return fieldCount;
             }
         }
 
-        /// <summary>
-        /// Field values of the current record.
-        /// </summary>
-        public string this[int field]
-        {
-            get
-            {
-                if (current == null)
-                {
-                    throw new InvalidOperationException("There is no current record; call ReadNextRecord first.");
-                }
+        public string this[int field] => current[field];
 
-                if (field < 0 || field >= current.Length)
-                {
-                    throw new ArgumentOutOfRangeException(nameof(field), field,
-                        "The field index must be between 0 and " + (current.Length - 1) + ".");
-                }
-
-                return current[field];
-            }
-        }
-
-        /// <summary>
-        /// A copy of the header names; empty when the reader has no headers.
-        /// </summary>
         public string[] GetFieldHeaders()
         {
-            EnsureInitialized();
-            return (string[])headers.Clone();
+            Start();
+            return headers;
         }
 
         public bool ReadNextRecord()
         {
-            EnsureInitialized();
-
-            if (firstRecord != null)
-            {
-                current = firstRecord;
-                firstRecord = null;
-                return true;
-            }
-
-            current = ReadRecord(true);
+            Start();
+            current = firstRecord ?? ReadRecord();
+            firstRecord = null;
             return current != null;
         }
 
         public void Dispose()
         {
-            if (reader != null)
-            {
-                reader.Dispose();
-                reader = null;
-            }
-
-            current = null;
-            firstRecord = null;
+            reader.Dispose();
         }
 
-        private void EnsureInitialized()
+        private void Start()
         {
-            if (reader == null)
-            {
-                throw new ObjectDisposedException(nameof(CsvReader));
-            }
-
-            if (initialized)
+            if (started)
             {
                 return;
             }
-
-            initialized = true;
-            var record = ReadRecord(false);
-            if (record == null)
-            {
-                return;
-            }
-
-            fieldCount = record.Length;
+            started = true;
+            var first = ReadRecord();
+            fieldCount = first?.Length ?? 0;
             if (hasHeaders)
             {
-                headers = record;
+                headers = first ?? headers;
             }
             else
             {
-                firstRecord = record;
+                firstRecord = first;
             }
         }
 
         /// <summary>
-        /// Reads the next record, or null at the end of the input. With fitToFieldCount the record
-        /// is padded per MissingFieldAction; a record with too many fields is a parse error.
+        /// The next record with FieldCount fields once that is known, or null at the end. A
+        /// malformed line, or one with the wrong field count, throws or is skipped as
+        /// DefaultParseErrorAction says.
         /// </summary>
-        private string[] ReadRecord(bool fitToFieldCount)
+        private string[] ReadRecord()
         {
-            while (true)
+            string line;
+            while ((line = reader.ReadLine()) != null)
             {
-                var first = NextLine();
-                if (first == null)
-                {
-                    return null;
-                }
-
-                if (first.Text.Length == 0 || first.Text[0] == comment)
+                if (line.Length == 0 || line[0] == comment)
                 {
                     continue;
                 }
-
-                var lines = new List<RawLine> { first };
-                string error;
-                var fields = ParseFields(lines, out error);
-                var dropWholeRecord = false;
-
-                if (error == null && fitToFieldCount)
+                var fields = ParseLine(line);
+                if (fields != null && started && fieldCount > 0 && fields.Count != fieldCount)
                 {
-                    error = FitToFieldCount(fields);
-                    dropWholeRecord = true;
+                    if (fields.Count > fieldCount || MissingFieldAction == MissingFieldAction.ParseError)
+                    {
+                        fields = null;
+                    }
+                    while (fields != null && fields.Count < fieldCount)
+                    {
+                        fields.Add(MissingFieldAction == MissingFieldAction.ReplaceByNull ? null : "");
+                    }
                 }
-
-                if (error == null)
+                if (fields != null)
                 {
                     return fields.ToArray();
                 }
-
                 if (DefaultParseErrorAction == ParseErrorAction.ThrowException)
                 {
-                    throw new MalformedCsvException(error, first.Number);
-                }
-
-                // AdvanceToNextLine: a well-formed record with the wrong field count is dropped
-                // whole; after a quoting error only its first line is dropped and the lines read
-                // past it are parsed again.
-                if (!dropWholeRecord)
-                {
-                    pushedBack.InsertRange(0, lines.GetRange(1, lines.Count - 1));
+                    throw new MalformedCsvException("Malformed record: " + line);
                 }
             }
+            return null;
         }
 
         /// <summary>
-        /// Splits the record starting on lines[0] into fields, appending to lines any further
-        /// lines a quoted field spans. Returns null and sets error when the record is malformed.
+        /// Splits one line at the delimiter; null when a quote is not closed or text follows a
+        /// closing quote.
         /// </summary>
-        private List<string> ParseFields(List<RawLine> lines, out string error)
+        private List<string> ParseLine(string line)
         {
             var fields = new List<string>();
-            var value = new StringBuilder();
-            var text = lines[0].Text;
             var pos = 0;
-
             while (true)
             {
                 var start = pos;
-                pos = SkipBlanks(text, pos);
-
-                if (pos < text.Length && text[pos] == quote)
+                while (pos < line.Length && char.IsWhiteSpace(line[pos]) && line[pos] != delimiter)
                 {
-                    value.Clear();
                     pos++;
-
+                }
+                string value;
+                bool quoted = pos < line.Length && line[pos] == quote;
+                if (quoted)
+                {
+                    var text = new StringBuilder();
+                    pos++;
                     while (true)
                     {
-                        if (pos >= text.Length)
+                        if (pos >= line.Length)
                         {
-                            var next = NextLine();
-                            if (next == null)
-                            {
-                                error = "A quoted field is not terminated.";
-                                return null;
-                            }
-
-                            value.Append(lines[lines.Count - 1].Terminator);
-                            lines.Add(next);
-                            text = next.Text;
-                            pos = 0;
-                            continue;
+                            return null;
                         }
-
-                        var c = text[pos];
-                        var hasNext = pos + 1 < text.Length;
-
-                        if (c == escape && escape != quote && hasNext && text[pos + 1] == quote)
+                        if (line[pos] == escape && pos + 1 < line.Length && line[pos + 1] == quote)
                         {
-                            value.Append(quote);
+                            text.Append(quote);
                             pos += 2;
                         }
-                        else if (c == quote && escape == quote && hasNext && text[pos + 1] == quote)
-                        {
-                            value.Append(quote);
-                            pos += 2;
-                        }
-                        else if (c == quote)
+                        else if (line[pos] == quote)
                         {
                             pos++;
                             break;
                         }
                         else
                         {
-                            value.Append(c);
-                            pos++;
+                            text.Append(line[pos++]);
                         }
                     }
-
-                    pos = SkipBlanks(text, pos);
-                    if (pos < text.Length && text[pos] != delimiter)
+                    while (pos < line.Length && line[pos] != delimiter)
                     {
-                        error = "Unexpected character '" + text[pos] + "' after the closing quote of field "
-                            + fields.Count + ".";
-                        return null;
+                        if (!char.IsWhiteSpace(line[pos++]))
+                        {
+                            return null;
+                        }
                     }
-
-                    fields.Add(Trim(value.ToString(), true));
+                    value = text.ToString();
                 }
                 else
                 {
-                    var end = text.IndexOf(delimiter, start);
-                    if (end < 0)
-                    {
-                        end = text.Length;
-                    }
-
-                    fields.Add(Trim(text.Substring(start, end - start), false));
-                    pos = end;
+                    pos = line.IndexOf(delimiter, start);
+                    pos = pos < 0 ? line.Length : pos;
+                    value = line.Substring(start, pos - start);
                 }
-
-                if (pos >= text.Length)
+                var trim = trimmingOptions == ValueTrimmingOptions.All
+                    || trimmingOptions == (quoted ? ValueTrimmingOptions.QuotedOnly : ValueTrimmingOptions.UnquotedOnly);
+                fields.Add(trim ? value.Trim() : value);
+                if (pos >= line.Length)
                 {
-                    error = null;
                     return fields;
                 }
-
-                // Step over the delimiter; a delimiter at the end of the line leaves an empty
-                // last field.
                 pos++;
             }
-        }
-
-        private string FitToFieldCount(List<string> fields)
-        {
-            if (fields.Count > fieldCount)
-            {
-                return "The record has " + fields.Count + " fields, but " + fieldCount + " are expected.";
-            }
-
-            if (fields.Count < fieldCount)
-            {
-                if (MissingFieldAction == MissingFieldAction.ParseError)
-                {
-                    return "The record has " + fields.Count + " fields, but " + fieldCount + " are expected.";
-                }
-
-                var filler = MissingFieldAction == MissingFieldAction.ReplaceByEmpty ? string.Empty : null;
-                while (fields.Count < fieldCount)
-                {
-                    fields.Add(filler);
-                }
-            }
-
-            return null;
-        }
-
-        private string Trim(string value, bool quoted)
-        {
-            var trim = trimmingOptions == ValueTrimmingOptions.All
-                || (quoted && trimmingOptions == ValueTrimmingOptions.QuotedOnly)
-                || (!quoted && trimmingOptions == ValueTrimmingOptions.UnquotedOnly);
-
-            return trim ? value.Trim() : value;
-        }
-
-        private int SkipBlanks(string text, int pos)
-        {
-            while (pos < text.Length && (text[pos] == ' ' || text[pos] == '\t') && text[pos] != delimiter)
-            {
-                pos++;
-            }
-
-            return pos;
-        }
-
-        private RawLine NextLine()
-        {
-            if (pushedBack.Count > 0)
-            {
-                var line = pushedBack[0];
-                pushedBack.RemoveAt(0);
-                return line;
-            }
-
-            var builder = new StringBuilder();
-            int c;
-            while ((c = reader.Read()) != -1)
-            {
-                if (c == '\n')
-                {
-                    return new RawLine(builder.ToString(), "\n", ++lineNumber);
-                }
-
-                if (c == '\r')
-                {
-                    if (reader.Peek() == '\n')
-                    {
-                        reader.Read();
-                        return new RawLine(builder.ToString(), "\r\n", ++lineNumber);
-                    }
-
-                    return new RawLine(builder.ToString(), "\r", ++lineNumber);
-                }
-
-                builder.Append((char)c);
-            }
-
-            return builder.Length == 0 ? null : new RawLine(builder.ToString(), string.Empty, ++lineNumber);
-        }
-
-        /// <summary>
-        /// One input line without its line break, the line break itself (kept for quoted fields
-        /// that span lines) and its one-based number.
-        /// </summary>
-        private class RawLine
-        {
-            public RawLine(string text, string terminator, long number)
-            {
-                Text = text;
-                Terminator = terminator;
-                Number = number;
-            }
-
-            public string Text { get; }
-
-            public string Terminator { get; }
-
-            public long Number { get; }
         }
     }
 }

@@ -36,14 +36,7 @@ namespace VisualComponents.UX.Shared
     {
         public ActionItem(string id, string displayName, string icon)
         {
-            Id = id;
-            DisplayName = displayName;
-            Icon = icon;
         }
-
-        public string Id { get; }
-        public string DisplayName { get; }
-        public string Icon { get; }
 
         public virtual void Execute()
         {
