@@ -549,8 +549,8 @@ namespace PreProcessorAddon
                     statement.StatementType = StatementType.IWaitDigitalInputStatement;
                     string intruction = statementList[i].Instruction;
                     string[] instructionWithSplit = intruction.Split(new char[] { '(', ')' });
-                    // The port is the integer inside the parentheses. Value is "True" only when
-                    // the trimmed line contains exactly one space; otherwise it is "False".
+                    // The port is the integer inside the parentheses. 'while not ...(n):' loops until
+                    // the input is on, so it waits for "True"; 'while ...(n):' (two words) for "False".
                     int ioPortNr = 0;
                     string value = "False";
                     if (instructionWithSplit.Count() > 1)
@@ -558,9 +558,9 @@ namespace PreProcessorAddon
                         ioPortNr = int.Parse(instructionWithSplit[1].Trim());
                         string[] moreSpliting = intruction.Trim().Split(new char[] { ' ' });
                         if (moreSpliting.Count() == 2)
-                            value = "True";
-                        else
                             value = "False";
+                        else
+                            value = "True";
                     }
 
                     statement.Port = ioPortNr;

@@ -30,6 +30,7 @@ namespace PreProcessorAddon.Tests
                 StatementType.ISetPropertyStatement, StatementType.IDelayStatement, StatementType.ILinearMotionStatement },
                 call.InnerStatements.Select(x => x.StatementType).ToArray());
             Assert.Equal(0, call.InnerStatements[2].Port);
+            Assert.Equal("True", call.InnerStatements[2].Value);
             Assert.Equal(0, call.InnerStatements[6].Port);
             Assert.Equal("True", call.InnerStatements[6].Value);
             Assert.Equal("count == 3", main[8].Instruction);
