@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using VisualComponents.Create3D;
 using VisualComponents.UX.Shared;
@@ -116,49 +117,48 @@ namespace PreProcessorAddon
                 switch (type)
                 {
                     case "A":
-                        // Double.Parse uses the current culture, so the expected decimal separator
-                        // depends on it.
-                        this.A = Double.Parse(value);
+                        // Program files write a dot as decimal separator, whatever the culture.
+                        this.A = Double.Parse(value, CultureInfo.InvariantCulture);
                         break;
 
                     case "A1":
-                        this.A1 = Double.Parse(value);
+                        this.A1 = Double.Parse(value, CultureInfo.InvariantCulture);
                         break;
 
                     case "A2":
-                        this.A2 = Double.Parse(value);
+                        this.A2 = Double.Parse(value, CultureInfo.InvariantCulture);
                         break;
 
                     case "A3":
-                        this.A3 = Double.Parse(value);
+                        this.A3 = Double.Parse(value, CultureInfo.InvariantCulture);
                         break;
 
                     case "A4":
-                        this.A4 = Double.Parse(value);
+                        this.A4 = Double.Parse(value, CultureInfo.InvariantCulture);
                         break;
 
                     case "A5":
-                        this.A5 = Double.Parse(value);
+                        this.A5 = Double.Parse(value, CultureInfo.InvariantCulture);
                         break;
 
                     case "A6":
-                        this.A6 = Double.Parse(value);
+                        this.A6 = Double.Parse(value, CultureInfo.InvariantCulture);
                         break;
 
                     case "ACC":
-                        this.ACC = Double.Parse(value);
+                        this.ACC = Double.Parse(value, CultureInfo.InvariantCulture);
                         break;
 
                     case "APO_DIST":
-                        this.APO_DIST = Double.Parse(value);
+                        this.APO_DIST = Double.Parse(value, CultureInfo.InvariantCulture);
                         break;
 
                     case "APO_FAC":
-                        this.APO_FAC = Double.Parse(value);
+                        this.APO_FAC = Double.Parse(value, CultureInfo.InvariantCulture);
                         break;
 
                     case "B":
-                        this.B = Double.Parse(value);
+                        this.B = Double.Parse(value, CultureInfo.InvariantCulture);
                         break;
 
                     case "BASE_NO":
@@ -166,7 +166,7 @@ namespace PreProcessorAddon
                         break;
 
                     case "C":
-                        this.C = Double.Parse(value);
+                        this.C = Double.Parse(value, CultureInfo.InvariantCulture);
                         break;
 
                     case "CIRC_TYP":
@@ -174,31 +174,31 @@ namespace PreProcessorAddon
                         break;
 
                     case "E1":
-                        this.E1 = Double.Parse(value);
+                        this.E1 = Double.Parse(value, CultureInfo.InvariantCulture);
                         break;
 
                     case "E2":
-                        this.E2 = Double.Parse(value);
+                        this.E2 = Double.Parse(value, CultureInfo.InvariantCulture);
                         break;
 
                     case "E3":
-                        this.E3 = Double.Parse(value);
+                        this.E3 = Double.Parse(value, CultureInfo.InvariantCulture);
                         break;
 
                     case "E4":
-                        this.E4 = Double.Parse(value);
+                        this.E4 = Double.Parse(value, CultureInfo.InvariantCulture);
                         break;
 
                     case "E5":
-                        this.E5 = Double.Parse(value);
+                        this.E5 = Double.Parse(value, CultureInfo.InvariantCulture);
                         break;
 
                     case "E6":
-                        this.E6 = Double.Parse(value);
+                        this.E6 = Double.Parse(value, CultureInfo.InvariantCulture);
                         break;
 
                     case "GEAR_JERK":
-                        this.GEAR_JERK = Double.Parse(value);
+                        this.GEAR_JERK = Double.Parse(value, CultureInfo.InvariantCulture);
                         break;
 
                     case "IPO_FRAME":
@@ -210,7 +210,7 @@ namespace PreProcessorAddon
                         break;
 
                     case "JERK_FAC":
-                        this.JERK_FAC = Double.Parse(value);
+                        this.JERK_FAC = Double.Parse(value, CultureInfo.InvariantCulture);
                         break;
 
                     case "ORI_TYP":
@@ -257,19 +257,19 @@ namespace PreProcessorAddon
                         break;
 
                     case "VEL":
-                        this.VEL = Double.Parse(value);
+                        this.VEL = Double.Parse(value, CultureInfo.InvariantCulture);
                         break;
 
                     case "X":
-                        this.X = Double.Parse(value);
+                        this.X = Double.Parse(value, CultureInfo.InvariantCulture);
                         break;
 
                     case "Y":
-                        this.Y = Double.Parse(value);
+                        this.Y = Double.Parse(value, CultureInfo.InvariantCulture);
                         break;
 
                     case "Z":
-                        this.Z = Double.Parse(value);
+                        this.Z = Double.Parse(value, CultureInfo.InvariantCulture);
                         break;
                 }
             }
