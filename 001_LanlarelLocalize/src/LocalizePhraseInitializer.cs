@@ -37,6 +37,7 @@ namespace Lanlarel.Localize
                 languageFilenameIntern = null;
                 return;
             }
+            sourceLcid = Globals.CONSTDEFAULTKEYSOURCELCID;
             languageFilenameIntern = languageFilename;
         }
 
@@ -64,7 +65,7 @@ namespace Lanlarel.Localize
 
             string resourceName = namespaceNameIntern + languageFilenameIntern + ".csv";
 
-            using (var stream = assemblyIntern.GetManifestResourceStream(resourceName))
+            using (var stream = assemblyIntern?.GetManifestResourceStream(resourceName))
             {
                 if (stream == null)
                 {
@@ -88,7 +89,7 @@ namespace Lanlarel.Localize
 
             string resourceName = namespaceNameIntern + languageFilenameIntern + ".csv";
 
-            using (var stream = assemblyIntern.GetManifestResourceStream(resourceName))
+            using (var stream = assemblyIntern?.GetManifestResourceStream(resourceName))
             {
                 if (stream == null)
                 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.ComponentModel.Composition;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -720,10 +721,10 @@ namespace PreProcessorAddon
             {
                 Type type = StatementToInputType.GetInputType(statementType);
                 scope.AddStatement(type);
-                // Instruction must be a number in the current culture's format. Anything else
-                // throws and ends the import.
+                // Instruction must be a number with a dot as decimal separator, as program files
+                // write it. Anything else throws and ends the import.
                 var delayStatement = scope.Statements.Last();
-                (delayStatement as IDelayStatement).Delay = double.Parse(statement.Instruction);
+                (delayStatement as IDelayStatement).Delay = double.Parse(statement.Instruction, CultureInfo.InvariantCulture);
             }
             else if (statementType == StatementType.ISetDigitalOutputStatement)
             {
@@ -1213,7 +1214,7 @@ namespace PreProcessorAddon
                     {
                         if (!DoubleVariables.Keys.Any(x => x == name))
                         {
-                            DoubleVariables.Add(name, double.Parse(value));
+                            DoubleVariables.Add(name, double.Parse(value, CultureInfo.InvariantCulture));
                         }
                     }
                     break;
