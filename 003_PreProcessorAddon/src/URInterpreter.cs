@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using VisualComponents.Create3D;
@@ -199,15 +200,14 @@ namespace PreProcessorAddon
                     string[] differenceInPipes = relativPositionString.Split(',');
                     if (differenceInPipes.Count() > 5)
                     {
-                        // double.Parse and int.Parse follow the current culture, so values written
-                        // with '.' as the decimal point need a culture that reads them that way. A
+                        // Values are read with '.' as the decimal point under any culture. A
                         // field that does not parse throws.
-                        oneMotionPoint.X = double.Parse(differenceInPipes[0]);
-                        oneMotionPoint.Y = double.Parse(differenceInPipes[1]);
-                        oneMotionPoint.Z = double.Parse(differenceInPipes[2]);
-                        oneMotionPoint.Qx = double.Parse(differenceInPipes[3]);
-                        oneMotionPoint.Qy = double.Parse(differenceInPipes[4]);
-                        oneMotionPoint.Qz = double.Parse(differenceInPipes[5]);
+                        oneMotionPoint.X = double.Parse(differenceInPipes[0], CultureInfo.InvariantCulture);
+                        oneMotionPoint.Y = double.Parse(differenceInPipes[1], CultureInfo.InvariantCulture);
+                        oneMotionPoint.Z = double.Parse(differenceInPipes[2], CultureInfo.InvariantCulture);
+                        oneMotionPoint.Qx = double.Parse(differenceInPipes[3], CultureInfo.InvariantCulture);
+                        oneMotionPoint.Qy = double.Parse(differenceInPipes[4], CultureInfo.InvariantCulture);
+                        oneMotionPoint.Qz = double.Parse(differenceInPipes[5], CultureInfo.InvariantCulture);
                     }
 
                     //Absolut Point
@@ -219,32 +219,32 @@ namespace PreProcessorAddon
                         // from the second. First 0.5 and second 0.2 gives 0.2; first 0.1 and
                         // second 0.4 gives -0.2. If the first list had fewer than six fields, d is
                         // still 0 and the result is -|a|.
-                        double tempXPose = oneMotionPoint.X - double.Parse(absolutInPipes[0]);
+                        double tempXPose = oneMotionPoint.X - double.Parse(absolutInPipes[0], CultureInfo.InvariantCulture);
                         if (tempXPose < 0)
                         {
                             tempXPose = tempXPose * (-1);
                         }
-                        double tempYPose = oneMotionPoint.Y - double.Parse(absolutInPipes[1]);
+                        double tempYPose = oneMotionPoint.Y - double.Parse(absolutInPipes[1], CultureInfo.InvariantCulture);
                         if (tempYPose < 0)
                         {
                             tempYPose = tempYPose * (-1);
                         }
-                        double tempZPose = oneMotionPoint.Z - double.Parse(absolutInPipes[2]);
+                        double tempZPose = oneMotionPoint.Z - double.Parse(absolutInPipes[2], CultureInfo.InvariantCulture);
                         if (tempZPose < 0)
                         {
                             tempZPose = tempZPose * (-1);
                         }
-                        double tempQxPose = oneMotionPoint.Qx - double.Parse(absolutInPipes[3]);
+                        double tempQxPose = oneMotionPoint.Qx - double.Parse(absolutInPipes[3], CultureInfo.InvariantCulture);
                         if (tempQxPose < 0)
                         {
                             tempQxPose = tempQxPose * (-1);
                         }
-                        double tempQyPose = oneMotionPoint.Qy - double.Parse(absolutInPipes[4]);
+                        double tempQyPose = oneMotionPoint.Qy - double.Parse(absolutInPipes[4], CultureInfo.InvariantCulture);
                         if (tempQyPose < 0)
                         {
                             tempQyPose = tempQyPose * (-1);
                         }
-                        double tempQzPose = oneMotionPoint.Qz - double.Parse(absolutInPipes[5]);
+                        double tempQzPose = oneMotionPoint.Qz - double.Parse(absolutInPipes[5], CultureInfo.InvariantCulture);
                         if (tempQzPose < 0)
                         {
                             tempQzPose = tempQzPose * (-1);
@@ -268,13 +268,13 @@ namespace PreProcessorAddon
                     {
                         string tempVel = blendAccSpeedInPipes.Where(x => x.ToLower().Trim().StartsWith("v=")).First();
                         string VelValue = tempVel.Split(new char[] { '=', ')' })[1];
-                        oneMotionPoint.VEL = double.Parse(VelValue);
+                        oneMotionPoint.VEL = double.Parse(VelValue, CultureInfo.InvariantCulture);
                     }
                     if (blendAccSpeedInPipes.Any(x => x.ToLower().Trim().StartsWith("a=")))
                     {
                         string tempAcc = blendAccSpeedInPipes.Where(x => x.ToLower().Trim().StartsWith("a=")).First();
                         string AccValue = tempAcc.Split(new char[] { '=', ')' })[1];
-                        oneMotionPoint.ACC = double.Parse(AccValue);
+                        oneMotionPoint.ACC = double.Parse(AccValue, CultureInfo.InvariantCulture);
                     }
 
                     // IsRelative is set only when the two-list form was parsed.
@@ -296,9 +296,9 @@ namespace PreProcessorAddon
                 if (positionInPipes.Count() > 5)
                 {
                     //For path-modifications
-                    if (moveCommandContent.Any(x => x.ToLower().Trim().Contains("v=")))
+                    if (moveCommandContent.Any(x => x.ToLower().Trim().Contains("v=") || x.ToLower().Trim().Contains("a=")))
                     {
-                        string velocityAccelerationString = moveCommandContent.FirstOrDefault(x => x.ToLower().Trim().Contains("v="));
+                        string velocityAccelerationString = moveCommandContent.FirstOrDefault(x => x.ToLower().Trim().Contains("v=") || x.ToLower().Trim().Contains("a="));
                         string[] velocityAcceleration = velocityAccelerationString.Split(',');
                         if (velocityAcceleration.Any(x => x.ToLower().Trim().StartsWith("v=")))
                         {
@@ -306,7 +306,7 @@ namespace PreProcessorAddon
                             if (tempVel.Split(new char[] { '=', ')' }).Count() > 1)
                             {
                                 string velValue = tempVel.Split(new char[] { '=', ')' })[1];
-                                oneMotionPoint.VEL = double.Parse(velValue);
+                                oneMotionPoint.VEL = double.Parse(velValue, CultureInfo.InvariantCulture);
                             }
                         }
                         if (velocityAcceleration.Any(x => x.ToLower().Trim().StartsWith("a=")))
@@ -315,7 +315,7 @@ namespace PreProcessorAddon
                             if (tempAcc.Split(new char[] { '=', ')' }).Count() > 1)
                             {
                                 string accValue = tempAcc.Split(new char[] { '=', ')' })[1];
-                                oneMotionPoint.ACC = double.Parse(accValue);
+                                oneMotionPoint.ACC = double.Parse(accValue, CultureInfo.InvariantCulture);
                             }
                         }
                     }
@@ -323,21 +323,21 @@ namespace PreProcessorAddon
                     //For the motions
                     if (type == StatementType.IJointMotionStatement)
                     {
-                        oneMotionPoint.E1 = double.Parse(positionInPipes[0]);
-                        oneMotionPoint.E2 = double.Parse(positionInPipes[1]);
-                        oneMotionPoint.E3 = double.Parse(positionInPipes[2]);
-                        oneMotionPoint.E4 = double.Parse(positionInPipes[3]);
-                        oneMotionPoint.E5 = double.Parse(positionInPipes[4]);
-                        oneMotionPoint.E6 = double.Parse(positionInPipes[5]);
+                        oneMotionPoint.E1 = double.Parse(positionInPipes[0], CultureInfo.InvariantCulture);
+                        oneMotionPoint.E2 = double.Parse(positionInPipes[1], CultureInfo.InvariantCulture);
+                        oneMotionPoint.E3 = double.Parse(positionInPipes[2], CultureInfo.InvariantCulture);
+                        oneMotionPoint.E4 = double.Parse(positionInPipes[3], CultureInfo.InvariantCulture);
+                        oneMotionPoint.E5 = double.Parse(positionInPipes[4], CultureInfo.InvariantCulture);
+                        oneMotionPoint.E6 = double.Parse(positionInPipes[5], CultureInfo.InvariantCulture);
                     }
                     else
                     {
-                        oneMotionPoint.X = double.Parse(positionInPipes[0]);
-                        oneMotionPoint.Y = double.Parse(positionInPipes[1]);
-                        oneMotionPoint.Z = double.Parse(positionInPipes[2]);
-                        oneMotionPoint.Qx = double.Parse(positionInPipes[3]);
-                        oneMotionPoint.Qy = double.Parse(positionInPipes[4]);
-                        oneMotionPoint.Qz = double.Parse(positionInPipes[5]);
+                        oneMotionPoint.X = double.Parse(positionInPipes[0], CultureInfo.InvariantCulture);
+                        oneMotionPoint.Y = double.Parse(positionInPipes[1], CultureInfo.InvariantCulture);
+                        oneMotionPoint.Z = double.Parse(positionInPipes[2], CultureInfo.InvariantCulture);
+                        oneMotionPoint.Qx = double.Parse(positionInPipes[3], CultureInfo.InvariantCulture);
+                        oneMotionPoint.Qy = double.Parse(positionInPipes[4], CultureInfo.InvariantCulture);
+                        oneMotionPoint.Qz = double.Parse(positionInPipes[5], CultureInfo.InvariantCulture);
                     }
                 }
             }
@@ -776,8 +776,8 @@ namespace PreProcessorAddon
                     // are -1 when nothing is found.
                     elseIndex = SearchForElseOrEndIf(statementsToSort, IfEnum.ElseIf, i); //-1 means no ElseIf Statment
                     int elseIfItemIndex = SearchForElseOrEndIf(statementsToSort, IfEnum.Else, i);   //-1 means no else
-                    // With no else, the body runs from the if up to its end, and jumping i to the
-                    // end skips the end line itself.
+                    // With no else, the then branch runs up to the first elif or the end, an elif
+                    // becomes the else branch, and jumping i to the end skips the end line itself.
                     if (IfWithoutElse)
                     {
                         if (elseIfItemIndex == -1)
@@ -787,7 +787,7 @@ namespace PreProcessorAddon
                             break;
                         }
                         //add without else
-                        statements.Add(AddIfStatementToList(statementsToSort, i, -1, elseIfItemIndex, -1)); //-1 means no Else element or no elseIf element
+                        statements.Add(AddIfStatementToList(statementsToSort, i, elseIndex, elseIfItemIndex, elseIndex)); //-1 means no elseIf element
                         i = elseIfItemIndex;
                         continue;
                     }
@@ -1205,8 +1205,10 @@ namespace PreProcessorAddon
                     // (Qx, Qy, Qz) is used as a rotation vector. Its length is the angle in
                     // radians, and the vector divided by that length is the axis. For (0, 0,
                     // 1.5708) the axis is (0, 0, 1) and W is 90 degrees.
+                    // A zero vector is no rotation, so the new matrix keeps its identity rotation.
                     var roll_pitch_yaw_angle = Math.Sqrt((currentPoint.Qx * currentPoint.Qx) + (currentPoint.Qy * currentPoint.Qy) + (currentPoint.Qz * currentPoint.Qz));
 
+                    if (roll_pitch_yaw_angle != 0)
                     transformation.SetAxisAngle(new Vector3()
                     {
                         X = currentPoint.Qx / roll_pitch_yaw_angle,
@@ -1217,10 +1219,9 @@ namespace PreProcessorAddon
                 }
                 else
                 {
-                    // Joint values are read in radians and converted to whole degrees: 0.485 rad
-                    // is 27.79 degrees and becomes 28. Math.Round rounds halves to the even
-                    // neighbour.
-                    double[] jointPoints = new double[] { Math.Round(currentPoint.E1 * radToDegree), Math.Round(currentPoint.E2 * radToDegree), Math.Round(currentPoint.E3 * radToDegree), Math.Round(currentPoint.E4 * radToDegree), Math.Round(currentPoint.E5 * radToDegree), Math.Round(currentPoint.E6 * radToDegree) };
+                    // Joint values are read in radians and converted to degrees: 0.485 rad is
+                    // 27.79 degrees.
+                    double[] jointPoints = new double[] { currentPoint.E1 * radToDegree, currentPoint.E2 * radToDegree, currentPoint.E3 * radToDegree, currentPoint.E4 * radToDegree, currentPoint.E5 * radToDegree, currentPoint.E6 * radToDegree };
                     ((IServoController)SelectedRobot.RobotController).SetJointValues(jointPoints);
                     // SetJointValues must run first. The pose copied here is the tool centre point
                     // for those joints, and the selected robot stays at them afterwards.
@@ -1262,9 +1263,9 @@ namespace PreProcessorAddon
             }
             else      //MoveL
             {
-                // MoveL always treats the point as a pose, relative or not. MaxSpeed is written
-                // even when VEL is 0. v=0.25 becomes 250, and a=1.2 becomes an acceleration of
-                // 1200.
+                // MoveL always treats the point as a pose, relative or not. Speed and acceleration
+                // are written only when non-zero. v=0.25 becomes 250, and a=1.2 becomes an
+                // acceleration of 1200.
                 int unit_fac = 1000;
                 double unit_fac_rad = 180.0 / Math.PI;
                 var robotProgramPoint = statement.Points.First();
@@ -1276,9 +1277,10 @@ namespace PreProcessorAddon
                 transformation.Pz = robotProgramPoint.Z * unit_fac;
 
                 // Same rotation-vector conversion as the relative MoveJ above: the length is the
-                // angle and the normalised vector is the axis.
+                // angle and the normalised vector is the axis; a zero vector keeps the identity.
                 var roll_pitch_yaw_angle = Math.Sqrt((robotProgramPoint.Qx * robotProgramPoint.Qx) + (robotProgramPoint.Qy * robotProgramPoint.Qy) + (robotProgramPoint.Qz * robotProgramPoint.Qz));
 
+                if (roll_pitch_yaw_angle != 0)
                 transformation.SetAxisAngle(new Vector3()
                 {
                     X = robotProgramPoint.Qx / roll_pitch_yaw_angle,
@@ -1289,7 +1291,10 @@ namespace PreProcessorAddon
 
                 ((IVisualObject)(item as ILinearMotionStatement).Positions[0]).TransformationInReference = transformation;
 
-                (item as ILinearMotionStatement).MaxSpeed = robotProgramPoint.VEL * unit_fac;
+                if (robotProgramPoint.VEL != 0)
+                {
+                    (item as ILinearMotionStatement).MaxSpeed = robotProgramPoint.VEL * unit_fac;
+                }
                 if (robotProgramPoint.ACC != 0)
                 {
                     (item as ILinearMotionStatement).Acceleration = robotProgramPoint.ACC * unit_fac;
