@@ -4,6 +4,7 @@ using System.Linq;
 using VisualComponents.Create3D;
 using System.Windows.Forms;
 using System.IO;
+using System.Globalization;
 using Lanlarel.Localize;
 
 namespace PreProcessorAddon
@@ -31,7 +32,7 @@ namespace PreProcessorAddon
 
             if (mainRoutine.Any())
             {
-                MainFilePath = mainRoutine.First().FullName.Split('.')[0];
+                MainFilePath = Path.ChangeExtension(mainRoutine.First().FullName, null);
                 ExtractModule(mainRoutine.First().FullName);
                 var otherFiles = files.Except(mainRoutine);
 
@@ -145,7 +146,7 @@ namespace PreProcessorAddon
                         result.Add(currentStatement);
                         break;
                     case StatementType.ISetDigitalOutputStatement:
-                        string[] splittedLine = inputStatements[i].Instruction.Split(' ', ';');
+                        string[] splittedLine = inputStatements[i].Instruction.Split(';')[0].Split(new[] { ' ' }, 2);
                         if (splittedLine.Count() > 1)
                         {
                             splittedLine = splittedLine[1].Split(',');
@@ -254,7 +255,7 @@ namespace PreProcessorAddon
                         break;
                     case StatementType.IWaitDigitalInputStatement:
                         string line = inputStatements[i].Instruction;
-                        string[] _splittedLine = line.Split(' ', ';');
+                        string[] _splittedLine = line.Split(';')[0].Split(new[] { ' ' }, 2);
                         if (_splittedLine.Count() > 1)
                         {
                             var s = _splittedLine[1];
@@ -268,7 +269,15 @@ namespace PreProcessorAddon
 
                             currentStatement.Value = _state;
 
-                            currentStatement.Port = int.Parse(_id);
+                            if (int.TryParse(_id, out int _port))
+                            {
+                                currentStatement.Port = _port;
+                            }
+                            else
+                            {
+                                currentStatement.StatementType = StatementType.ICommentStatement;
+                                currentStatement.Instruction = inputStatements[i].Instruction;
+                            }
                         }
                         result.Add(currentStatement);
 
@@ -305,8 +314,7 @@ namespace PreProcessorAddon
                                 setValue = setValue.Split(';')[0];
                             }
                             currentStatement.Value = setValue;
-                            var setType = setValue.GetType();
-                            currentStatement.TypeOfValue = setType.Name;
+                            currentStatement.TypeOfValue = PropertyToInputType.GetVariableType(setValue);
                         }
 
                         var foundInVar = VariableList.Where(x => x.Name == currentStatement.Target).Any();
@@ -505,7 +513,7 @@ namespace PreProcessorAddon
         {
             string condition = "True";
 
-            var condParts = line.Trim().Substring(6).Trim();
+            var condParts = line.Split('!')[0].Trim().Substring(6).Trim();
 
             string temp = condParts.Remove(condParts.Count() - 2).Trim();
             temp=temp.Replace(" AND ", " && ");
@@ -524,7 +532,7 @@ namespace PreProcessorAddon
         {
             string condition = "True";
 
-            var condParts = line.Trim().Split('!')[0];
+            var condParts = line.Split('!')[0].Trim();
 
             string temp = condParts.Remove(condParts.Count() - 4).Trim();
             temp=temp.Replace(" AND ", " && ");
@@ -634,10 +642,10 @@ namespace PreProcessorAddon
             double zone = 0.0;
 
             string instruction = statement.Instruction;
-            string[] instructionSplitted = instruction.Split(' ', ';');
+            string[] instructionSplitted = instruction.Split(';')[0].Split(new[] { ' ' }, 2);
 
             string point = instructionSplitted[1];
-            instructionSplitted = point.Split(',', '\\', ':', '=');
+            instructionSplitted = point.Replace(" ", "").Split(',', '\\', ':', '=');
             string name = instructionSplitted[0];
 
             if (!statement.Points.Any())
@@ -652,11 +660,14 @@ namespace PreProcessorAddon
                 pointObj = statement.Points.First(x => x.PointName == name);
             }
             
-            if (instructionSplitted.Count() > 6)
+            if (instructionSplitted.Count() > 3)
             {
                 speed = GetSpeed(instructionSplitted[1]);
                 zone = GetZone(instructionSplitted[2]);
                 tool = instructionSplitted[3];
+            }
+            if (instructionSplitted.Count() > 6)
+            {
                 baseName = instructionSplitted[6];
             }
 
@@ -736,7 +747,7 @@ namespace PreProcessorAddon
             Statement st = new Statement(ABBStatementCheck.GetStatementType(line));
             st.Instruction = line;
             //remove .mod part from fileName
-            st.FolderPath = folderPath.Split('.')[0];
+            st.FolderPath = Path.ChangeExtension(folderPath, null);
 
             return st;
         }
@@ -841,7 +852,7 @@ namespace PreProcessorAddon
             }
             else
             {
-                value = double.Parse(v);
+                value = double.Parse(v, CultureInfo.InvariantCulture);
             }
 
             return value;
@@ -859,7 +870,7 @@ namespace PreProcessorAddon
 
                 default:
                     {
-                        value = double.Parse(zoneName.Substring(1));
+                        value = double.Parse(zoneName.Substring(1), CultureInfo.InvariantCulture);
                     }
                     break;
             }
@@ -919,17 +930,17 @@ namespace PreProcessorAddon
                     var pos = posOreintPart[3].Split(',');
                     if (pos.Count() > 2)
                     {
-                        point.X = double.Parse(pos[0]);
-                        point.Y = double.Parse(pos[1]);
-                        point.Z = double.Parse(pos[2]);
+                        point.X = double.Parse(pos[0], CultureInfo.InvariantCulture);
+                        point.Y = double.Parse(pos[1], CultureInfo.InvariantCulture);
+                        point.Z = double.Parse(pos[2], CultureInfo.InvariantCulture);
                     }
                     var orient = posOreintPart[5].Split(',');
                     if (orient.Count() > 3)
                     {
-                        point.Qx = double.Parse(orient[0]);
-                        point.Qy = double.Parse(orient[1]);
-                        point.Qz = double.Parse(orient[2]);
-                        point.Qw = double.Parse(orient[3]);
+                        point.Qx = double.Parse(orient[0], CultureInfo.InvariantCulture);
+                        point.Qy = double.Parse(orient[1], CultureInfo.InvariantCulture);
+                        point.Qz = double.Parse(orient[2], CultureInfo.InvariantCulture);
+                        point.Qw = double.Parse(orient[3], CultureInfo.InvariantCulture);
                     }
                 }
             }
@@ -942,17 +953,17 @@ namespace PreProcessorAddon
                         var pos = posOreintPart[5].Split(',');
                         if (pos.Count() > 2)
                         {
-                            point.X = double.Parse(pos[0]);
-                            point.Y = double.Parse(pos[1]);
-                            point.Z = double.Parse(pos[2]);
+                            point.X = double.Parse(pos[0], CultureInfo.InvariantCulture);
+                            point.Y = double.Parse(pos[1], CultureInfo.InvariantCulture);
+                            point.Z = double.Parse(pos[2], CultureInfo.InvariantCulture);
                         }
                         var orient = posOreintPart[7].Split(',');
                         if (orient.Count() > 3)
                         {
-                            point.Qx = double.Parse(orient[0]);
-                            point.Qy = double.Parse(orient[1]);
-                            point.Qz = double.Parse(orient[2]);
-                            point.Qw = double.Parse(orient[3]);
+                            point.Qx = double.Parse(orient[0], CultureInfo.InvariantCulture);
+                            point.Qy = double.Parse(orient[1], CultureInfo.InvariantCulture);
+                            point.Qz = double.Parse(orient[2], CultureInfo.InvariantCulture);
+                            point.Qw = double.Parse(orient[3], CultureInfo.InvariantCulture);
                         }
                     }
                 }
@@ -963,17 +974,17 @@ namespace PreProcessorAddon
                         var pos = posOreintPart[3].Split(',');
                         if (pos.Count() > 2)
                         {
-                            point.X = double.Parse(pos[0]);
-                            point.Y = double.Parse(pos[1]);
-                            point.Z = double.Parse(pos[2]);
+                            point.X = double.Parse(pos[0], CultureInfo.InvariantCulture);
+                            point.Y = double.Parse(pos[1], CultureInfo.InvariantCulture);
+                            point.Z = double.Parse(pos[2], CultureInfo.InvariantCulture);
                         }
                         var orient = posOreintPart[5].Split(',');
                         if (orient.Count() > 3)
                         {
-                            point.Qx = double.Parse(orient[0]);
-                            point.Qy = double.Parse(orient[1]);
-                            point.Qz = double.Parse(orient[2]);
-                            point.Qw = double.Parse(orient[3]);
+                            point.Qx = double.Parse(orient[0], CultureInfo.InvariantCulture);
+                            point.Qy = double.Parse(orient[1], CultureInfo.InvariantCulture);
+                            point.Qz = double.Parse(orient[2], CultureInfo.InvariantCulture);
+                            point.Qw = double.Parse(orient[3], CultureInfo.InvariantCulture);
                         }
                     }
                 }
@@ -985,38 +996,38 @@ namespace PreProcessorAddon
                     var pos = posOreintPart[2].Split(',');
                     if (pos.Count() > 2)
                     {
-                        point.X = double.Parse(pos[0]);
-                        point.Y = double.Parse(pos[1]);
-                        point.Z = double.Parse(pos[2]);
+                        point.X = double.Parse(pos[0], CultureInfo.InvariantCulture);
+                        point.Y = double.Parse(pos[1], CultureInfo.InvariantCulture);
+                        point.Z = double.Parse(pos[2], CultureInfo.InvariantCulture);
                     }
                     var orient = posOreintPart[4].Split(',');
                     if (orient.Count() > 3)
                     {
-                        point.Qx = double.Parse(orient[0]);
-                        point.Qy = double.Parse(orient[1]);
-                        point.Qz = double.Parse(orient[2]);
-                        point.Qw = double.Parse(orient[3]);
+                        point.Qx = double.Parse(orient[0], CultureInfo.InvariantCulture);
+                        point.Qy = double.Parse(orient[1], CultureInfo.InvariantCulture);
+                        point.Qz = double.Parse(orient[2], CultureInfo.InvariantCulture);
+                        point.Qw = double.Parse(orient[3], CultureInfo.InvariantCulture);
                     }
 
                     //configuration
                     var config = posOreintPart[6].Split(',');
                     if (config.Count() > 3)
                     {
-                        point.C0 = int.Parse(config[0]);
-                        point.C1 = int.Parse(config[1]);
-                        point.C2 = int.Parse(config[2]);
-                        point.C3 = int.Parse(config[3]);
+                        point.C0 = int.Parse(config[0], CultureInfo.InvariantCulture);
+                        point.C1 = int.Parse(config[1], CultureInfo.InvariantCulture);
+                        point.C2 = int.Parse(config[2], CultureInfo.InvariantCulture);
+                        point.C3 = int.Parse(config[3], CultureInfo.InvariantCulture);
                     }
 
                     var extAx = posOreintPart[8].Split(',');
                     if (extAx.Count() > 5)
                     {
-                        point.E1 = double.Parse(extAx[0]);
-                        point.E2 = double.Parse(extAx[1]);
-                        point.E3 = double.Parse(extAx[2]);
-                        point.E4 = double.Parse(extAx[3]);
-                        point.E5 = double.Parse(extAx[4]);
-                        point.E6 = double.Parse(extAx[5]);
+                        point.E1 = double.Parse(extAx[0], CultureInfo.InvariantCulture);
+                        point.E2 = double.Parse(extAx[1], CultureInfo.InvariantCulture);
+                        point.E3 = double.Parse(extAx[2], CultureInfo.InvariantCulture);
+                        point.E4 = double.Parse(extAx[3], CultureInfo.InvariantCulture);
+                        point.E5 = double.Parse(extAx[4], CultureInfo.InvariantCulture);
+                        point.E6 = double.Parse(extAx[5], CultureInfo.InvariantCulture);
                     }
                 }
             }

@@ -1,4 +1,6 @@
+using System.Globalization;
 using System.Linq;
+using System.Threading;
 using VisualComponents.Create3D;
 using Xunit;
 
@@ -54,6 +56,36 @@ namespace PreProcessorAddon.Tests
             Assert.Equal(20.0, motion.Positions[0].TransformationInReference.Pz);
             Assert.Same(robot.RobotController.Tools[0], motion.Tool);
             Assert.Same(robot.RobotController.Bases[0], motion.Base);
+        }
+
+        [Fact]
+        public void ReadsSpacedArgumentsAndNamedSignalUnderCommaCulture()
+        {
+            var preProcessor = new PreProcessor<ABBInterpreter, ABBSettings> { Name = "ABB" };
+            var folder = TestData.Folder("ABB", "good");
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.True(preProcessor.ExecuteProcess(folder, "MainModule", null, null, out var data));
+                var loop = data.MainRoutine.Statements[5].InnerStatements;
+                Assert.Equal(-0.258819, loop[0].InnerStatements[1].Points.Single().Qw);
+
+                // Place: "MoveL pPlace, v200, fine, tGripper;", "SetDO do1, 0;", "WaitDI diPartFree,1;", "WaitDI di3, 0;"
+                var place = loop[1].InnerStatements;
+                Assert.Equal("false", place[2].Value);
+                Assert.Equal(StatementType.ICommentStatement, place[3].StatementType);
+                Assert.Equal("False", place[4].Value);
+                var robot = new SimRobot("R1");
+                robot.RobotController.CreateTool("tGripper");
+                var motion = new SimLinearMotionStatement();
+                preProcessor.Interpreter.SetMotionStatements(place[1], motion, robot, null, data.UsedBases, data.UsedTools);
+                Assert.Equal(200.0, motion.MaxSpeed);
+                Assert.Same(robot.RobotController.Tools[0], motion.Tool);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
+            }
         }
     }
 }
