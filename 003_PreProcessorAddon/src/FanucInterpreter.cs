@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Windows.Media.Media3D;
@@ -491,7 +492,9 @@ namespace PreProcessorAddon
                     // skips the point's body lines.
                     if (index > 0)
                     {
-                        PointList.Add(AddPoint(tempLines, i));
+                        Point point = AddPoint(tempLines, i);
+                        point.FolderPath = fileName.Split('.')[0];
+                        PointList.Add(point);
                         i = index;
                     }
                     else
@@ -511,10 +514,9 @@ namespace PreProcessorAddon
         }
 
         /// <summary>
-        /// Matching is by substring, and PointList holds points from every file, so a statement
-        /// containing "P[1]" receives every point named "P[1]". Consumers take Points.First(), the
-        /// earliest added, which comes from the main file when it defines that name. "P[1]" does
-        /// not match inside "P[10]" because of the closing bracket.
+        /// Matching is by substring, among the points of the statement's own file, so a statement
+        /// containing "P[1]" receives that file's "P[1]" even when another file defines the same
+        /// name. "P[1]" does not match inside "P[10]" because of the closing bracket.
         /// </summary>
         public void AssignPointsToStatements()
         {
@@ -523,7 +525,7 @@ namespace PreProcessorAddon
             {
                 foreach (Point p in PointList)
                 {
-                    if (stat.Instruction.Contains(p.PointName))
+                    if (stat.Instruction.Contains(p.PointName) && stat.FolderPath == p.FolderPath)
                     {
                         stat.Points.Add(p);
                     }
@@ -578,8 +580,8 @@ namespace PreProcessorAddon
 
                         // Each line needs at least three comma-separated fields, or the indexing
                         // below throws. Example: "X = 1500.000 mm" yields "1500.000 mm" after '=',
-                        // and the part before the space is parsed with the current culture's
-                        // number format.
+                        // and the part before the space is parsed with a dot as decimal separator
+                        // under any culture.
                         string[] cartesian = tPositionLine.TrimStart().Split(',');
                         string[] cartesianInXLine = cartesian[0].TrimStart().Split('=');
                         string value = "";
@@ -589,19 +591,19 @@ namespace PreProcessorAddon
                         if (cartesianInXLine.Count() > 1)
                         {
                             value = cartesianInXLine[1].Trim();
-                            valueInX = double.Parse(value.Split(' ')[0]);
+                            valueInX = double.Parse(value.Split(' ')[0], CultureInfo.InvariantCulture);
                         }
                         cartesianInXLine = cartesian[1].TrimStart().Split('=');
                         if (cartesianInXLine.Count() > 1)
                         {
                             value = cartesianInXLine[1].Trim();
-                            valueInY = double.Parse(value.Split(' ')[0]);
+                            valueInY = double.Parse(value.Split(' ')[0], CultureInfo.InvariantCulture);
                         }
                         cartesianInXLine = cartesian[2].TrimStart().Split('=');
                         if (cartesianInXLine.Count() > 1)
                         {
                             value = cartesianInXLine[1].Trim();
-                            valueInZ = double.Parse(value.Split(' ')[0]);
+                            valueInZ = double.Parse(value.Split(' ')[0], CultureInfo.InvariantCulture);
                         }
 
                         point.X = valueInX;
@@ -613,19 +615,19 @@ namespace PreProcessorAddon
                         if (cartesianInXLine.Count() > 1)
                         {
                             value = cartesianInXLine[1].Trim();
-                            valueInX = double.Parse(value.Split(' ')[0]);
+                            valueInX = double.Parse(value.Split(' ')[0], CultureInfo.InvariantCulture);
                         }
                         cartesianInXLine = cartesian[1].TrimStart().Split('=');
                         if (cartesianInXLine.Count() > 1)
                         {
                             value = cartesianInXLine[1].Trim();
-                            valueInY = double.Parse(value.Split(' ')[0]);
+                            valueInY = double.Parse(value.Split(' ')[0], CultureInfo.InvariantCulture);
                         }
                         cartesianInXLine = cartesian[2].TrimStart().Split('=');
                         if (cartesianInXLine.Count() > 1)
                         {
                             value = cartesianInXLine[1].Trim();
-                            valueInZ = double.Parse(value.Split(' ')[0]);
+                            valueInZ = double.Parse(value.Split(' ')[0], CultureInfo.InvariantCulture);
                         }
 
                         point.Qx = valueInX;

@@ -10,6 +10,7 @@ using Caliburn.Micro;
 using VisualComponents.Create3D;
 using Matrix = VisualComponents.Create3D.Matrix;
 using System.Collections.Concurrent;
+using System.Globalization;
 
 namespace PreProcessorAddon
 {
@@ -202,8 +203,8 @@ namespace PreProcessorAddon
         /// <summary>
         /// Parses a header line such as "C00001=100.0,0.0,50.0,180.0,0.0,90.0" into a Point named
         /// "C00001" with X, Y, Z and the angles Qx, Qy, Qz. With no "=" or fewer than six values
-        /// only name, RCONF and origin are set. Extra values are ignored. double.Parse uses the
-        /// current culture, so the decimal separator must match it.
+        /// only name, RCONF and origin are set. Extra values are ignored. Values are read with a
+        /// dot as decimal separator under any culture.
         /// </summary>
         public Point AddPoint(string line, string rconf, string origin, bool postTypePulse)
         {
@@ -222,22 +223,22 @@ namespace PreProcessorAddon
                 if (postTypePulse && ponit.Count() > 5)
                 {
                     p.PostTypePulse = true;
-                    p.E1 = double.Parse(ponit[0]);
-                    p.E2 = double.Parse(ponit[1]);
-                    p.E3 = double.Parse(ponit[2]);
-                    p.E4 = double.Parse(ponit[3]);
-                    p.E5 = double.Parse(ponit[4]);
-                    p.E6 = double.Parse(ponit[5]);
+                    p.E1 = double.Parse(ponit[0], CultureInfo.InvariantCulture);
+                    p.E2 = double.Parse(ponit[1], CultureInfo.InvariantCulture);
+                    p.E3 = double.Parse(ponit[2], CultureInfo.InvariantCulture);
+                    p.E4 = double.Parse(ponit[3], CultureInfo.InvariantCulture);
+                    p.E5 = double.Parse(ponit[4], CultureInfo.InvariantCulture);
+                    p.E6 = double.Parse(ponit[5], CultureInfo.InvariantCulture);
                 }
                 else if (ponit.Count() > 5)
                 {
                     p.PostTypePulse = false;
-                    p.X = double.Parse(ponit[0]);
-                    p.Y = double.Parse(ponit[1]);
-                    p.Z = double.Parse(ponit[2]);
-                    p.Qx = double.Parse(ponit[3]);
-                    p.Qy = double.Parse(ponit[4]);
-                    p.Qz = double.Parse(ponit[5]);
+                    p.X = double.Parse(ponit[0], CultureInfo.InvariantCulture);
+                    p.Y = double.Parse(ponit[1], CultureInfo.InvariantCulture);
+                    p.Z = double.Parse(ponit[2], CultureInfo.InvariantCulture);
+                    p.Qx = double.Parse(ponit[3], CultureInfo.InvariantCulture);
+                    p.Qy = double.Parse(ponit[4], CultureInfo.InvariantCulture);
+                    p.Qz = double.Parse(ponit[5], CultureInfo.InvariantCulture);
                 }
             }
             return p;
@@ -441,12 +442,12 @@ namespace PreProcessorAddon
                                 var pointSplit = toolSplit[3].Split(new char[] { ',' });
                                 if (pointSplit.Count() > 5)
                                 {
-                                    toolPoint.X = double.Parse(pointSplit[0]);
-                                    toolPoint.Y = double.Parse(pointSplit[1]);
-                                    toolPoint.Z = double.Parse(pointSplit[2]);
-                                    toolPoint.Qx = double.Parse(pointSplit[3]);
-                                    toolPoint.Qy = double.Parse(pointSplit[4]);
-                                    toolPoint.Qz = double.Parse(pointSplit[5]);
+                                    toolPoint.X = double.Parse(pointSplit[0], CultureInfo.InvariantCulture);
+                                    toolPoint.Y = double.Parse(pointSplit[1], CultureInfo.InvariantCulture);
+                                    toolPoint.Z = double.Parse(pointSplit[2], CultureInfo.InvariantCulture);
+                                    toolPoint.Qx = double.Parse(pointSplit[3], CultureInfo.InvariantCulture);
+                                    toolPoint.Qy = double.Parse(pointSplit[4], CultureInfo.InvariantCulture);
+                                    toolPoint.Qz = double.Parse(pointSplit[5], CultureInfo.InvariantCulture);
                                 }
 
                                 item.Points.Add(toolPoint);
@@ -475,12 +476,12 @@ namespace PreProcessorAddon
                                 var pointSplit = baseSplit[3].Split(new char[] { ',' });
                                 if (pointSplit.Count() > 5)
                                 {
-                                    basePoint.X = double.Parse(pointSplit[0]);
-                                    basePoint.Y = double.Parse(pointSplit[1]);
-                                    basePoint.Z = double.Parse(pointSplit[2]);
-                                    basePoint.Qx = double.Parse(pointSplit[3]);
-                                    basePoint.Qy = double.Parse(pointSplit[4]);
-                                    basePoint.Qz = double.Parse(pointSplit[5]);
+                                    basePoint.X = double.Parse(pointSplit[0], CultureInfo.InvariantCulture);
+                                    basePoint.Y = double.Parse(pointSplit[1], CultureInfo.InvariantCulture);
+                                    basePoint.Z = double.Parse(pointSplit[2], CultureInfo.InvariantCulture);
+                                    basePoint.Qx = double.Parse(pointSplit[3], CultureInfo.InvariantCulture);
+                                    basePoint.Qy = double.Parse(pointSplit[4], CultureInfo.InvariantCulture);
+                                    basePoint.Qz = double.Parse(pointSplit[5], CultureInfo.InvariantCulture);
                                 }
 
                                 item.Points.Add(basePoint);
@@ -650,16 +651,15 @@ namespace PreProcessorAddon
         }
 
         /// <summary>
-        /// Returns the index of the first statement whose text after the last slash starts with
-        /// "NAME " plus the upper-cased job name, or -1. Matching is by prefix, so a job whose name
-        /// extends the wanted one can be found first if it was read earlier.
+        /// Returns the index of the first statement whose text after the last slash is "NAME "
+        /// plus the upper-cased job name, or -1.
         /// </summary>
         public int GetStartOfSubRoutineDefinition(string name)
         {
             int index = -1;
             string start = "NAME " + name.ToUpper();
 
-            var findIndex = InputStatements.FindIndex(x => x.Instruction.Split('/').Last().StartsWith(start));
+            var findIndex = InputStatements.FindIndex(x => x.Instruction.Split('/').Last().Trim() == start);
             if(findIndex > -1)
             {
                 index = findIndex;
@@ -1131,7 +1131,7 @@ namespace PreProcessorAddon
             // deceleration.
             if (type == StatementType.IJointMotionStatement)
             {
-                (item as IJointMotionStatement).JointSpeed = Double.Parse(speed);
+                (item as IJointMotionStatement).JointSpeed = Double.Parse(speed, CultureInfo.InvariantCulture);
                 (item as IJointMotionStatement).Configuration = pointConfig;
                 if (rconfvalues.Any())
                 {
@@ -1140,9 +1140,9 @@ namespace PreProcessorAddon
             }
             else if (type == StatementType.ILinearMotionStatement)
             {
-                (item as ILinearMotionStatement).Deceleration = Double.Parse(dec);
-                (item as ILinearMotionStatement).Acceleration = Double.Parse(acc);
-                (item as ILinearMotionStatement).MaxSpeed = Double.Parse(speed);
+                (item as ILinearMotionStatement).Deceleration = Double.Parse(dec, CultureInfo.InvariantCulture);
+                (item as ILinearMotionStatement).Acceleration = Double.Parse(acc, CultureInfo.InvariantCulture);
+                (item as ILinearMotionStatement).MaxSpeed = Double.Parse(speed, CultureInfo.InvariantCulture);
 
                 if (rconfvalues.Any())
                 {

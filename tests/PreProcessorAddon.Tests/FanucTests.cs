@@ -1,4 +1,6 @@
+using System.Globalization;
 using System.Linq;
+using System.Threading;
 using VisualComponents.Create3D;
 using Xunit;
 
@@ -55,12 +57,37 @@ namespace PreProcessorAddon.Tests
             Assert.Equal(600.0, motion.Positions[0].TransformationInReference.Pz);
             Assert.Same(robot.RobotController.Tools[1], motion.Tool);
             Assert.Same(robot.RobotController.Bases[1], motion.Base);
+            // PICK defines its own P[1], which its motion takes instead of the main program's.
+            var pickMotion = new SimJointMotionStatement();
+            preProcessor.Interpreter.SetMotionStatements(call.InnerStatements[1], pickMotion, robot, null, data.UsedBases, data.UsedTools);
+            Assert.Equal(1000.0, pickMotion.Positions[0].TransformationInReference.Px);
             var setTool = new SimSetToolStatement();
             preProcessor.Interpreter.SetToolStatement(main[1], setTool, robot, null, data.UsedTools);
             Assert.Same(robot.RobotController.Tools[1], setTool.Tool);
             var setBase = new SimSetBaseStatement();
             preProcessor.Interpreter.SetBaseStatement(main[2], setBase, robot, null, data.UsedBases);
             Assert.Same(robot.RobotController.Bases[1], setBase.Base);
+        }
+
+        [Fact]
+        public void ReadsDotDecimalsUnderAnyCulture()
+        {
+            var folder = TestData.Folder("Fanuc", "good");
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var preProcessor = new PreProcessor<FanucInterpreter, FanucSettings>();
+                Assert.True(preProcessor.ExecuteProcess(folder, "MAIN", null, null, out var data));
+                var motion = new SimLinearMotionStatement();
+                preProcessor.Interpreter.SetMotionStatements(data.MainRoutine.Statements[4], motion, new SimRobot("R1"), null, data.UsedBases, data.UsedTools);
+                Assert.Equal(1200.0, motion.Positions[0].TransformationInReference.Px);
+                // W = 180 and R = 90 turn the tool's Z axis down.
+                Assert.Equal(-1.0, motion.Positions[0].TransformationInReference.Az, 6);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
+            }
         }
     }
 }

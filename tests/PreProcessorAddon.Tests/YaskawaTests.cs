@@ -1,5 +1,7 @@
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using VisualComponents.Create3D;
 using Xunit;
 
@@ -56,11 +58,54 @@ namespace PreProcessorAddon.Tests
         [Fact]
         public void RejectsJobsInPulses()
         {
-            // A job in pulses rejects the import, whichever job is read after it.
+            // A job in pulses rejects the import, whichever job is read after it. HOME and PICK
+            // take turns being in pulses, so in one run the other, valid job is read after it.
+            foreach (var pulsed in new[] { "HOME", "PICK" })
+            {
+                var folder = TestData.Folder("Yaskawa", "good");
+                File.WriteAllText(Path.Combine(folder, "HOME.JBI"), "/JOB\n//NAME HOME\nNOP\nEND\n");
+                File.WriteAllText(Path.Combine(folder, pulsed + ".JBI"), "/JOB\n//NAME " + pulsed + "\n//POS\n///POSTYPE PULSE\nNOP\nEND\n");
+                Assert.False(new PreProcessor<YaskawaInterpreter, YaskawaSettings>().ExecuteProcess(folder, "MAIN", null, null, out var data));
+                Assert.StartsWith(Labels.PointDefinitionWithPulse, data.ErrorMessage);
+            }
+        }
+
+        [Fact]
+        public void ReadsDotDecimalsUnderAnyCulture()
+        {
             var folder = TestData.Folder("Yaskawa", "good");
-            File.WriteAllText(Path.Combine(folder, "HOME.JBI"), "/JOB\n//NAME HOME\n//POS\n///POSTYPE PULSE\nNOP\nEND\n");
-            Assert.False(new PreProcessor<YaskawaInterpreter, YaskawaSettings>().ExecuteProcess(folder, "MAIN", null, null, out var data));
-            Assert.StartsWith(Labels.PointDefinitionWithPulse, data.ErrorMessage);
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var preProcessor = new PreProcessor<YaskawaInterpreter, YaskawaSettings>();
+                Assert.True(preProcessor.ExecuteProcess(folder, "MAIN", null, null, out var data));
+                var robot = new SimRobot("R1");
+                var motion = new SimLinearMotionStatement();
+                preProcessor.Interpreter.SetMotionStatements(data.MainRoutine.Statements[7].InnerStatements[2], motion, robot, null, data.UsedBases, data.UsedTools);
+                Assert.Equal(200.0, motion.MaxSpeed);
+                Assert.Equal(450.0, motion.Positions[0].TransformationInReference.Px);
+                var setTool = new SimSetToolStatement();
+                preProcessor.Interpreter.SetToolStatement(data.MainRoutine.Statements[1], setTool, robot, null, data.UsedTools);
+                Assert.Equal(100.0, setTool.Position.Pz);
+                var setBase = new SimSetBaseStatement();
+                preProcessor.Interpreter.SetBaseStatement(data.MainRoutine.Statements[2], setBase, robot, null, data.UsedBases);
+                Assert.Equal(100.0, setBase.Position.Px);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
+            }
+        }
+
+        [Fact]
+        public void FindsCalledJobByItsWholeName()
+        {
+            // A main job PICKPLACE calling PICK must not be taken for PICK, which would expand it
+            // into itself without end.
+            var yaskawa = new YaskawaInterpreter();
+            yaskawa.InputStatements.Add(yaskawa.AddStatements("//NAME PICKPLACE", "PICKPLACE", "PICKPLACE.JBI"));
+            yaskawa.InputStatements.Add(yaskawa.AddStatements("//NAME PICK", "PICK", "PICK.JBI"));
+            Assert.Equal(1, yaskawa.GetStartOfSubRoutineDefinition("PICK"));
         }
     }
 }
