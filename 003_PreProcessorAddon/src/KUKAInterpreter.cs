@@ -34,6 +34,9 @@ namespace PreProcessorAddon
             CombinedStatements.Clear();
             PointList.Clear();
             StatementListSRC.Clear();
+            VariableList.Clear();
+            ToolBasePoints.Clear();
+            this.RobotProgramData.ErrorMessage = null;
 
             DirectoryInfo dir = new DirectoryInfo(folderPath);
             FileInfo[] fileInfo = dir.GetFiles();
@@ -619,10 +622,8 @@ namespace PreProcessorAddon
                                 break;
                             }
 
-                            // Drops the last two characters, which are expected to be the empty
-                            // argument brackets: "PICK()" becomes "PICK".
-                            int lastIndexOfBracket = instruction.Length - 2;
-                            string nameOfSubRoutine = instruction.Substring(0, lastIndexOfBracket);
+                            // The name is the text before the first bracket: "PICK()" becomes "PICK".
+                            string nameOfSubRoutine = instruction.Split('(')[0].Trim();
                             statement.Instruction = nameOfSubRoutine;
 
                             List<Statement> subrRoutine = new List<Statement>();
@@ -667,11 +668,12 @@ namespace PreProcessorAddon
                         {
                             string nameOfSetStatement = statements[index].Instruction;
                             string ipoMode = "";
-                            // The line after the tool or base assignment is read as "name=mode".
-                            // Only the text after the first '=' becomes IPO_MODE.
-                            if (index + 1 < totalStatements)
+                            // A following TOOL_TYPE or BASE_TYPE line is read as "name=mode" and
+                            // consumed. Only the text after the first '=' becomes IPO_MODE.
+                            if (index + 1 < totalStatements && statements[index + 1].Instruction.StartsWith(nameOfSetStatement.Split('_')[0] + "_TYPE"))
                             {
                                 ipoMode = statements[index + 1].Instruction;
+                                index++;
                             }
 
                             Point point = new Point();
@@ -706,9 +708,6 @@ namespace PreProcessorAddon
                             }
                             statement.Points.Add(point);
                             combinedStatementList.Add(statement);
-                            // The following statement was consumed above as the IPO mode line, so
-                            // it is skipped here.
-                            index++;
                             break;
                         }
                     case StatementType.IDelayStatement:
@@ -731,8 +730,13 @@ namespace PreProcessorAddon
                                 statement.Port = int.Parse(splittedStatements[1]);
                             }
 
+                            // "WAIT FOR $IN[3]" without a comparison waits for TRUE.
                             splittedStatements = setStatement.Split('=');
-                            statement.Value = splittedStatements.Last<string>().Trim();
+                            statement.Value = "TRUE";
+                            if (splittedStatements.Count() > 1)
+                            {
+                                statement.Value = splittedStatements.Last<string>().Trim();
+                            }
 
                             combinedStatementList.Add(statement);
                             break;
@@ -1291,15 +1295,15 @@ namespace PreProcessorAddon
         }
 
         /// <summary>
-        /// Matches by prefix: "PICK(1)" looks for the first statement starting with "DEF PICK".
-        /// Returns -1 if there is none.
+        /// Matches the whole name: "PICK(1)" looks for the first statement "DEF PICK", up to its
+        /// bracket. Returns -1 if there is none.
         /// </summary>
         public int GetStartOfSubRoutineDefinition(string name)
         {
             int peaceIndex = -1;
             string nameCheck = name.Split('(')[0].Trim();
             nameCheck = "DEF " + nameCheck;
-            peaceIndex = StatementListSRC.FindIndex(x => x.Instruction.Trim().StartsWith(nameCheck));
+            peaceIndex = StatementListSRC.FindIndex(x => x.Instruction.Split('(')[0].Trim() == nameCheck);
             return peaceIndex;    
         }
 

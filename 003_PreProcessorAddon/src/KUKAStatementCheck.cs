@@ -59,7 +59,7 @@ namespace PreProcessorAddon
 
             else if (Line.StartsWith("UNTIL")) type = StatementType.IUntilStatement;
 
-            else if (Line.ToLower().Contains("when")) type = StatementType.IWHENStatement;
+            else if (!Line.StartsWith(";") && Line.ToLower().Split(' ').Contains("when")) type = StatementType.IWHENStatement;
 
             else if (Line.ToLower().StartsWith("interrupt")) type = StatementType.IInterrupt;
 

@@ -85,6 +85,29 @@ namespace PreProcessorAddon.Tests
         }
 
         [Fact]
+        public void ReadsLinesByTheirOwnKindOnAReusedInterpreter()
+        {
+            var interpreter = new KUKAInterpreter();
+            var bad = TestData.Folder("KUKA", "bad");
+            Assert.False(interpreter.Interpret(bad, "main", bad, "$config"));
+
+            var folder = TestData.Folder("KUKA", "good");
+            var src = Path.Combine(folder, "main.src");
+            File.WriteAllText(src, File.ReadAllText(src).Replace(";Pick and place demo cell", ";Wait when the part is there")
+                .Replace("TOOL_TYPE[2]=#NONE\r\n", "").Replace("WAIT FOR $IN[3]==TRUE", "WAIT FOR $IN[3]")
+                .Replace("END\r\n\r\nDEF place", "END\r\nDEF pickup( )\r\nHALT\r\nEND\r\nDEF place"));
+            Assert.True(interpreter.Interpret(folder, "main", folder, "$config"));
+            Assert.Equal(5, interpreter.RobotProgramData.MainRoutine.Variables.Count);
+            Assert.Equal(6, interpreter.RobotProgramData.Points.Count);
+
+            var main = interpreter.RobotProgramData.MainRoutine.Statements;
+            Assert.Equal(StatementType.ICommentStatement, main[0].StatementType);
+            Assert.Equal(StatementType.ISetBaseStatement, main[3].StatementType);
+            Assert.Equal("TRUE", main[6].Value);
+            Assert.Equal(StatementType.ICommentStatement, main[7].InnerStatements[0].InnerStatements[0].StatementType);
+        }
+
+        [Fact]
         public void RejectsRoutineWithoutEnd()
         {
             // pick.src is read last, so no later END closes the routine.
