@@ -363,7 +363,7 @@ namespace PreProcessorAddon
                 ExtractFiles(mainProg.First().FullName);
                 // Derived exactly as AddStatements derives FolderPath, so the IsMain comparison
                 // for variables can match. Example: "C:\robot\MAIN.LS" gives "C:\robot\MAIN".
-                MainFilePath = mainProg.First().FullName.Split('.')[0];
+                MainFilePath = Path.ChangeExtension(mainProg.First().FullName, null);
                 //Second: Extract points and commands from subroutines
                 var subRoutines = Files.Except(mainProg);
                 // Except compares FileInfo references. It removes the main file only because both
@@ -493,7 +493,7 @@ namespace PreProcessorAddon
                     if (index > 0)
                     {
                         Point point = AddPoint(tempLines, i);
-                        point.FolderPath = fileName.Split('.')[0];
+                        point.FolderPath = Path.ChangeExtension(fileName, null);
                         PointList.Add(point);
                         i = index;
                     }
@@ -539,7 +539,7 @@ namespace PreProcessorAddon
             Statement tempStatement = new Statement();
             tempStatement.StatementType = FANUCStatementCheck.GetStatementType(line);
             tempStatement.Instruction = line;
-            tempStatement.FolderPath = folderPath.Split('.')[0];
+            tempStatement.FolderPath = Path.ChangeExtension(folderPath, null);
             return tempStatement;
         }
 

@@ -52,10 +52,9 @@ namespace PreProcessorAddon
 
             if (mainInfos.Any())
             {
-                // The full path is cut at its first dot. Statements get FolderPath the same way,
-                // so the comparison in CreateCombinedStatements can tell lines of the main file
-                // apart. A dot in a directory name cuts both paths at the same place.
-                MainFilePath = mainInfos.First().FullName.Split('.')[0];
+                // The full path loses its extension. Statements get FolderPath the same way, so
+                // the comparison in CreateCombinedStatements can tell lines of the main file apart.
+                MainFilePath = Path.ChangeExtension(mainInfos.First().FullName, null);
                 ExtractFiles(mainInfos.First().FullName);
 
                 // Except works here because mainInfos yields the same FileInfo instances from the
@@ -150,7 +149,7 @@ namespace PreProcessorAddon
             //!!! ADD ALL Statements into the List !!!
             foreach (string line in allLinesWithoutCommentsAndEmpty)
             {
-                // The file path is passed as folderPath and cut at its first dot to give
+                // The file path is passed as folderPath and loses its extension to give
                 // FolderPath.
                 this.InputStatements.Add(AddStatements(line, fileName));
 
@@ -169,7 +168,7 @@ namespace PreProcessorAddon
         {
             Statement oneStatement = new Statement();
             oneStatement.StatementType = URStatementCheck.GetStatementType(line);
-            oneStatement.FolderPath = folderPath.Split('.')[0];
+            oneStatement.FolderPath = Path.ChangeExtension(folderPath, null);
             oneStatement.Instruction = line;
             return oneStatement;
         }
