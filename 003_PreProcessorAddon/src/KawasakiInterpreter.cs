@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -182,8 +183,8 @@ namespace PreProcessorAddon
         /// <summary>
         /// A point line needs more than six space-separated tokens: a name and six numbers.
         /// Otherwise a Point with no name is returned. "#a 0 -90 90 0 0 0" gives PointName "#a", E2
-        /// = -90 and E3 = 90. Extra tokens are ignored, tabs do not separate tokens, and
-        /// double.Parse uses the current culture.
+        /// = -90 and E3 = 90. Extra tokens are ignored, tabs do not separate tokens, and numbers
+        /// are read with a dot as decimal separator under any culture.
         /// </summary>
         public Point AddPoint(List<string> lines, int start, bool joints)
         {
@@ -196,24 +197,24 @@ namespace PreProcessorAddon
                 {
                     string name = splitLine[0];
                     p.PointName = name;
-                    p.E1 = double.Parse(splitLine[1]);
-                    p.E2 = double.Parse(splitLine[2]);
-                    p.E3 = double.Parse(splitLine[3]);
-                    p.E4 = double.Parse(splitLine[4]);
-                    p.E5 = double.Parse(splitLine[5]);
-                    p.E6 = double.Parse(splitLine[6]);
+                    p.E1 = double.Parse(splitLine[1], CultureInfo.InvariantCulture);
+                    p.E2 = double.Parse(splitLine[2], CultureInfo.InvariantCulture);
+                    p.E3 = double.Parse(splitLine[3], CultureInfo.InvariantCulture);
+                    p.E4 = double.Parse(splitLine[4], CultureInfo.InvariantCulture);
+                    p.E5 = double.Parse(splitLine[5], CultureInfo.InvariantCulture);
+                    p.E6 = double.Parse(splitLine[6], CultureInfo.InvariantCulture);
                     p.Joints = true;
                 }
                 else
                 {
                     string name = splitLine[0];
                     p.PointName = name;
-                    p.X = double.Parse(splitLine[1]);
-                    p.Y = double.Parse(splitLine[2]);
-                    p.Z = double.Parse(splitLine[3]);
-                    p.O = double.Parse(splitLine[4]);
-                    p.A = double.Parse(splitLine[5]);
-                    p.Tk = double.Parse(splitLine[6]);
+                    p.X = double.Parse(splitLine[1], CultureInfo.InvariantCulture);
+                    p.Y = double.Parse(splitLine[2], CultureInfo.InvariantCulture);
+                    p.Z = double.Parse(splitLine[3], CultureInfo.InvariantCulture);
+                    p.O = double.Parse(splitLine[4], CultureInfo.InvariantCulture);
+                    p.A = double.Parse(splitLine[5], CultureInfo.InvariantCulture);
+                    p.Tk = double.Parse(splitLine[6], CultureInfo.InvariantCulture);
                 }
             }
             return p;
@@ -281,10 +282,9 @@ namespace PreProcessorAddon
                     case StatementType.ILinearMotionStatement:
                         line.StatementType = inputList[i].StatementType;
                         line.Instruction = inputList[i].Instruction;
-                        // This shares the input statement's Points list rather than copying it.
-                        // The home and tool points added below also land on the InputStatements
-                        // entry.
-                        line.Points = inputList[i].Points;
+                        // A copy of the input statement's Points list, so the home and tool points
+                        // added below stay on this motion when a subroutine is expanded again.
+                        line.Points = inputList[i].Points.ToList();
                         var tmpLine = inputList[i].Instruction.Trim();
                         var splitLine = tmpLine.Split(' ');
                         if (splitLine.Count() == 2)
@@ -355,7 +355,7 @@ namespace PreProcessorAddon
                                     var tmpSpdLine = tmpMovementLine.Split(' ');
                                     if (tmpSpdLine.Count() > 1)
                                     {
-                                        speedOverride = double.Parse(tmpSpdLine[1].Trim());
+                                        speedOverride = double.Parse(tmpSpdLine[1].Trim(), CultureInfo.InvariantCulture);
                                     }
                                 }
                                 else if (tmpMovementLine.StartsWith("accuracy"))
@@ -363,7 +363,7 @@ namespace PreProcessorAddon
                                     var tmpAccLine = tmpMovementLine.Split(' ');
                                     if (tmpAccLine.Count() > 1)
                                     {
-                                        accuracyOverride = double.Parse(tmpAccLine[1].Trim());
+                                        accuracyOverride = double.Parse(tmpAccLine[1].Trim(), CultureInfo.InvariantCulture);
                                     }
                                 }
                                 else if (tmpMovementLine.StartsWith("LMOVE"))
@@ -440,12 +440,16 @@ namespace PreProcessorAddon
                                 }
                             }
 
-                            //change speedOverride and accuracyOverride in speedAccuracyPoint and add to statement
+                            //change speedOverride and accuracyOverride in a copy of speedAccuracyPoint and add to statement
+                            // The copy keeps ACC and VEL off the Point object that PointList and
+                            // other statements hold, so they apply to this motion only.
+                            Point targetPoint = speedAccuracyPoint;
+                            speedAccuracyPoint = new Point { PointName = targetPoint.PointName, Joints = targetPoint.Joints, IsTool = targetPoint.IsTool,
+                                X = targetPoint.X, Y = targetPoint.Y, Z = targetPoint.Z, O = targetPoint.O, A = targetPoint.A, Tk = targetPoint.Tk,
+                                E1 = targetPoint.E1, E2 = targetPoint.E2, E3 = targetPoint.E3, E4 = targetPoint.E4, E5 = targetPoint.E5, E6 = targetPoint.E6,
+                                VEL = targetPoint.VEL, ACC = targetPoint.ACC };
                             if (accuracyOverride != -1)
                             {
-                                // speedAccuracyPoint is the same Point object that PointList
-                                // holds. ACC and VEL written here therefore show on every
-                                // statement that references that point, not only on this motion.
                                 speedAccuracyPoint.ACC = accuracyOverride;
                             }
                             if (speedOverride != -1)
@@ -609,9 +613,9 @@ namespace PreProcessorAddon
                                 tmpSplit = tStruct.Split(',');
                                 if (tmpSplit.Count() > 2)
                                 {
-                                    toolPoint.X = double.Parse(tmpSplit[0]);
-                                    toolPoint.Y = double.Parse(tmpSplit[1]);
-                                    toolPoint.Z = double.Parse(tmpSplit[2]);
+                                    toolPoint.X = double.Parse(tmpSplit[0], CultureInfo.InvariantCulture);
+                                    toolPoint.Y = double.Parse(tmpSplit[1], CultureInfo.InvariantCulture);
+                                    toolPoint.Z = double.Parse(tmpSplit[2], CultureInfo.InvariantCulture);
                                 }
 
                                 var qStruct = onlyStruct[5];
@@ -619,10 +623,10 @@ namespace PreProcessorAddon
                                 if (onlyStruct.Count() > 3)
                                 {
                                     //sind in Lage: x,y,z,w
-                                    toolPoint.Qx = double.Parse(onlyStruct[0]);
-                                    toolPoint.Qy = double.Parse(onlyStruct[1]);
-                                    toolPoint.Qz = double.Parse(onlyStruct[2]);
-                                    toolPoint.Qw = double.Parse(onlyStruct[3]);
+                                    toolPoint.Qx = double.Parse(onlyStruct[0], CultureInfo.InvariantCulture);
+                                    toolPoint.Qy = double.Parse(onlyStruct[1], CultureInfo.InvariantCulture);
+                                    toolPoint.Qz = double.Parse(onlyStruct[2], CultureInfo.InvariantCulture);
+                                    toolPoint.Qw = double.Parse(onlyStruct[3], CultureInfo.InvariantCulture);
                                 }
                             }
                         }
@@ -652,9 +656,9 @@ namespace PreProcessorAddon
                                 tmpBaseSplit = tStructBase.Split(',');
                                 if (tmpBaseSplit.Count() > 2)
                                 {
-                                    basePoint.X = double.Parse(tmpBaseSplit[0]);
-                                    basePoint.Y = double.Parse(tmpBaseSplit[1]);
-                                    basePoint.Z = double.Parse(tmpBaseSplit[2]);
+                                    basePoint.X = double.Parse(tmpBaseSplit[0], CultureInfo.InvariantCulture);
+                                    basePoint.Y = double.Parse(tmpBaseSplit[1], CultureInfo.InvariantCulture);
+                                    basePoint.Z = double.Parse(tmpBaseSplit[2], CultureInfo.InvariantCulture);
                                 }
                                 // Orientation
                                 var qStructBase = onlyStructBase[5];
@@ -662,10 +666,10 @@ namespace PreProcessorAddon
                                 if (onlyStructBase.Count() > 3)
                                 {
                                     // x, y, z, w
-                                    basePoint.Qx = double.Parse(onlyStructBase[0]);
-                                    basePoint.Qy = double.Parse(onlyStructBase[1]);
-                                    basePoint.Qz = double.Parse(onlyStructBase[2]);
-                                    basePoint.Qw = double.Parse(onlyStructBase[3]);
+                                    basePoint.Qx = double.Parse(onlyStructBase[0], CultureInfo.InvariantCulture);
+                                    basePoint.Qy = double.Parse(onlyStructBase[1], CultureInfo.InvariantCulture);
+                                    basePoint.Qz = double.Parse(onlyStructBase[2], CultureInfo.InvariantCulture);
+                                    basePoint.Qw = double.Parse(onlyStructBase[3], CultureInfo.InvariantCulture);
                                 }
                             }
                         }
@@ -836,12 +840,12 @@ namespace PreProcessorAddon
                                     // flags are set.
                                     if (splitDef.Count() > 6)
                                     {
-                                        tmpPoint.E1 = double.Parse(splitDef[1]);
-                                        tmpPoint.E2 = double.Parse(splitDef[2]);
-                                        tmpPoint.E3 = double.Parse(splitDef[3]);
-                                        tmpPoint.E4 = double.Parse(splitDef[4]);
-                                        tmpPoint.E5 = double.Parse(splitDef[5]);
-                                        tmpPoint.E6 = double.Parse(splitDef[6]);
+                                        tmpPoint.E1 = double.Parse(splitDef[1], CultureInfo.InvariantCulture);
+                                        tmpPoint.E2 = double.Parse(splitDef[2], CultureInfo.InvariantCulture);
+                                        tmpPoint.E3 = double.Parse(splitDef[3], CultureInfo.InvariantCulture);
+                                        tmpPoint.E4 = double.Parse(splitDef[4], CultureInfo.InvariantCulture);
+                                        tmpPoint.E5 = double.Parse(splitDef[5], CultureInfo.InvariantCulture);
+                                        tmpPoint.E6 = double.Parse(splitDef[6], CultureInfo.InvariantCulture);
                                     }
                                     tmpPoint.Joints = true;
                                     tmpPoint.IsTool = true;
@@ -858,12 +862,12 @@ namespace PreProcessorAddon
                                         tmpPoint.PointName = defPointName;
                                         if (valuesOfPosition.Count() > 5)
                                         {
-                                            tmpPoint.X = double.Parse(valuesOfPosition[0]);
-                                            tmpPoint.Y = double.Parse(valuesOfPosition[1]);
-                                            tmpPoint.Z = double.Parse(valuesOfPosition[2]);
-                                            tmpPoint.O = double.Parse(valuesOfPosition[3]);
-                                            tmpPoint.A = double.Parse(valuesOfPosition[4]);
-                                            tmpPoint.Tk = double.Parse(valuesOfPosition[5]);
+                                            tmpPoint.X = double.Parse(valuesOfPosition[0], CultureInfo.InvariantCulture);
+                                            tmpPoint.Y = double.Parse(valuesOfPosition[1], CultureInfo.InvariantCulture);
+                                            tmpPoint.Z = double.Parse(valuesOfPosition[2], CultureInfo.InvariantCulture);
+                                            tmpPoint.O = double.Parse(valuesOfPosition[3], CultureInfo.InvariantCulture);
+                                            tmpPoint.A = double.Parse(valuesOfPosition[4], CultureInfo.InvariantCulture);
+                                            tmpPoint.Tk = double.Parse(valuesOfPosition[5], CultureInfo.InvariantCulture);
                                         }
                                     }
                                     tmpPoint.IsTool = true;
@@ -874,8 +878,7 @@ namespace PreProcessorAddon
                                 RobotProgramData.FillPoints(PointList);
                                 // After a new point is added, the points are pushed to
                                 // RobotProgramData again and matched against InputStatements once
-                                // more. Plain motion lines already emitted share their Points list
-                                // with InputStatements, so they receive the point too.
+                                // more, so motion lines emitted later receive the point too.
                                 AssignPointsToStatements();
                             }
                             else
@@ -1114,9 +1117,9 @@ namespace PreProcessorAddon
                     pointMatrix.Px = point.X;
                     pointMatrix.Py = point.Y;
                     pointMatrix.Pz = point.Z;
-                    // Pose angles are applied as rotations about X, then Y, then Z, using O, A and
-                    // Tk in that order.
-                    pointMatrix.RotateAroundX(point.O);
+                    // Pose angles O, A and Tk are Z-Y-Z Euler angles: about Z, then the new Y,
+                    // then the new Z.
+                    pointMatrix.RotateAroundZ(point.O);
                     pointMatrix.RotateAroundY(point.A);
                     pointMatrix.RotateAroundZ(point.Tk);
                     ((VisualComponents.Create3D.IJointMotionStatement)item).Positions[0].TransformationInReference = pointMatrix;
@@ -1165,7 +1168,7 @@ namespace PreProcessorAddon
                                 toolPointMatrix.Px = toolPoint.X;
                                 toolPointMatrix.Py = toolPoint.Y;
                                 toolPointMatrix.Pz = toolPoint.Z;
-                                toolPointMatrix.RotateAroundX(toolPoint.O);
+                                toolPointMatrix.RotateAroundZ(toolPoint.O);
                                 toolPointMatrix.RotateAroundY(toolPoint.A);
                                 toolPointMatrix.RotateAroundZ(toolPoint.Tk);
                                 ((VisualComponents.Create3D.IJointMotionStatement)item).Tool.TransformationInReference = toolPointMatrix;
@@ -1216,7 +1219,7 @@ namespace PreProcessorAddon
                     pointMatrix.Px = point.X;
                     pointMatrix.Py = point.Y;
                     pointMatrix.Pz = point.Z;
-                    pointMatrix.RotateAroundX(point.O);
+                    pointMatrix.RotateAroundZ(point.O);
                     pointMatrix.RotateAroundY(point.A);
                     pointMatrix.RotateAroundZ(point.Tk);
                     ((VisualComponents.Create3D.ILinearMotionStatement)item).Positions[0].TransformationInReference = pointMatrix;
@@ -1263,7 +1266,7 @@ namespace PreProcessorAddon
                                 toolPointMatrix.Px = toolPoint.X;
                                 toolPointMatrix.Py = toolPoint.Y;
                                 toolPointMatrix.Pz = toolPoint.Z;
-                                toolPointMatrix.RotateAroundX(toolPoint.O);
+                                toolPointMatrix.RotateAroundZ(toolPoint.O);
                                 toolPointMatrix.RotateAroundY(toolPoint.A);
                                 toolPointMatrix.RotateAroundZ(toolPoint.Tk);
                                 ((VisualComponents.Create3D.ILinearMotionStatement)item).Tool.TransformationInReference = toolPointMatrix;
@@ -1324,9 +1327,9 @@ namespace PreProcessorAddon
         }
 
         /// <summary>
-        /// An IF needs both an ELSE and an END at its own depth. If either is missing, an error is
-        /// recorded and the method returns what it has built so far. k jumps to the END, and the
-        /// loop increment then passes it.
+        /// An IF needs an END at its own depth; without an ELSE before it the Else branch is empty.
+        /// If the END is missing, an error is recorded and the method returns what it has built so
+        /// far. k jumps to the END, and the loop increment then passes it.
         /// </summary>
         public List<Statement> AssignIfStatements(List<Statement> statementsToSort)
         {
@@ -1338,8 +1341,9 @@ namespace PreProcessorAddon
                     // search for end if and else
                     int elseOfIfStatement = SearchForElseOrEndIf(statementsToSort, true, k);
                     int endIfOfIfStatement = SearchForElseOrEndIf(statementsToSort, false, k);
-                    if (elseOfIfStatement > 0 && endIfOfIfStatement > 0)
+                    if (endIfOfIfStatement > 0)
                     {
+                        if (elseOfIfStatement < 0) elseOfIfStatement = endIfOfIfStatement;
                         returnList.Add(AddIfStatementToList(statementsToSort, k, elseOfIfStatement, endIfOfIfStatement));
                         k = endIfOfIfStatement;
                     }
@@ -1524,7 +1528,7 @@ namespace PreProcessorAddon
 
         /// <summary>
         /// Nested IF and WHILE raise the depth and END lowers it. An ELSE or END counts only at
-        /// depth 0. Returns -1 if nothing is found.
+        /// depth 0. Returns -1 if nothing is found; the ELSE search also stops at the IF's own END.
         /// </summary>
         public int SearchForElseOrEndIf(List<Statement> statementsToSort, bool Else, int startIndex)
         {
@@ -1542,6 +1546,8 @@ namespace PreProcessorAddon
                     }
                     else if (statementsToSort[i].StatementType == StatementType.IEndWhileIf)
                     {
+                        // the if's own end comes before any else: there is none
+                        if (cntOfEndIfInInnerState == 0) break;
                         // end-statement for inner if which doesnt need to be accounted
                         cntOfEndIfInInnerState--;
                     }

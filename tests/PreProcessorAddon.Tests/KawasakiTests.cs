@@ -1,4 +1,6 @@
+using System.Globalization;
 using System.Linq;
+using System.Threading;
 using VisualComponents.Create3D;
 using Xunit;
 
@@ -19,7 +21,8 @@ namespace PreProcessorAddon.Tests
                 StatementType.IJointMotionStatement, StatementType.ICommentStatement, StatementType.ILinearMotionStatement,
                 StatementType.ISetPropertyStatement, StatementType.ISetDigitalOutputStatement, StatementType.ISetDigitalOutputStatement,
                 StatementType.IWaitDigitalInputStatement, StatementType.IIfStatement, StatementType.IWhileStatement,
-                StatementType.IBreakStatement, StatementType.IJointMotionStatement },
+                StatementType.IBreakStatement, StatementType.IJointMotionStatement, StatementType.ICommentStatement, StatementType.ICommentStatement,
+                StatementType.IIfStatement, StatementType.IIfStatement },
                 main.Select(x => x.StatementType).ToArray());
             Assert.Equal("Palletising cell demo", main[0].Instruction);
             Assert.Equal("POINT t_grip = TRANS(0,0,150,0,0,0)", main[1].Instruction);
@@ -31,6 +34,7 @@ namespace PreProcessorAddon.Tests
                 StatementType.IDelayStatement, StatementType.ISetPropertyStatement, StatementType.ILinearMotionStatement, StatementType.IReturnStatement },
                 call.InnerStatements.Select(x => x.StatementType).ToArray());
             Assert.Equal("0.3", call.InnerStatements[3].Instruction);
+            Assert.Equal(0.0, call.InnerStatements[5].Points[0].VEL);
             Assert.Equal("No part present", main[13].ElseStatements[0].Instruction);
             Assert.Equal(StatementType.IHaltStatement, main[13].ElseStatements[1].StatementType);
             var loop = main[14];
@@ -40,9 +44,15 @@ namespace PreProcessorAddon.Tests
             Assert.Equal(new[] { "1001:true", "1002:false" }, loop.InnerStatements[1].ThenStatements.Select(x => x.Port + ":" + x.Value).ToArray());
             Assert.Equal("3:false", loop.InnerStatements[1].ElseStatements.Select(x => x.Port + ":" + x.Value).Single());
             Assert.Equal("count + 1", loop.InnerStatements[3].Value);
+            // An IF without ELSE keeps its END; the IF after it keeps its own ELSE.
+            var secondCall = main[19].ThenStatements.Single();
+            Assert.Empty(main[19].ElseStatements);
+            Assert.Equal("SIG(1003)", main[20].Instruction);
+            Assert.Equal("4:true", main[20].ThenStatements.Select(x => x.Port + ":" + x.Value).Single());
+            Assert.Equal(StatementType.IHaltStatement, main[20].ElseStatements.Single().StatementType);
             Assert.Equal(new[] { "count:0:True:", "gripped:TRUE:False:grip" },
                 data.MainRoutine.Variables.Select(x => x.Name + ":" + x.Value + ":" + x.IsMain + ":" + x.RoutineName).ToArray());
-            Assert.Equal(new[] { "p_app", "p_pick", "p_drop", "#home", "#ready", "t_grip" }, data.Points.Select(x => x.PointName).ToArray());
+            Assert.Equal(new[] { "p_app", "p_pick", "p_drop", "#home", "#ready", "t_grip", "t_b" }, data.Points.Select(x => x.PointName).ToArray());
 
             var robot = new SimRobot("R1");
             robot.RobotController.CreateTool("t_grip");
@@ -66,6 +76,34 @@ namespace PreProcessorAddon.Tests
             preProcessor.Interpreter.SetBaseStatement(main[4], setBase, robot, null, data.UsedBases);
             Assert.Same(robot.RobotController.Bases[0], setBase.Base);
             Assert.Equal(1000.0, setBase.Position.Px);
+
+            // O, A, T are Z-Y-Z Euler angles: 90, 90, 0 turns the approach axis onto Y.
+            var drop = new SimLinearMotionStatement();
+            preProcessor.Interpreter.SetMotionStatements(loop.InnerStatements[0], drop, robot, null, data.UsedBases, data.UsedTools);
+            Assert.Equal(1.0, drop.Positions[0].TransformationInReference.Ay, 6);
+            // The second expansion of grip moves with the tool active at that call.
+            robot.RobotController.CreateTool("t_b");
+            var pick = new SimLinearMotionStatement();
+            preProcessor.Interpreter.SetMotionStatements(secondCall.InnerStatements[1], pick, robot, null, data.UsedBases, data.UsedTools);
+            Assert.Same(robot.RobotController.Tools[2], pick.Tool);
+            Assert.Equal(1.0, pick.Tool.TransformationInReference.Ay, 6);
+        }
+
+        [Fact]
+        public void ReadsProgramNumbersUnderCommaCulture()
+        {
+            var preProcessor = new PreProcessor<KawasakiInterpreter, KawasakiSettings> { Name = "Kawasaki" };
+            var folder = TestData.Folder("Kawasaki", "good");
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.True(preProcessor.ExecuteProcess(folder, "main", null, null, out var data), data.ErrorMessage);
+                Assert.Equal(new[] { 800.0, -300.0, 450.0 }, new[] { data.Points[2].X, data.Points[2].Y, data.Points[2].Z });
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
+            }
         }
     }
 }
