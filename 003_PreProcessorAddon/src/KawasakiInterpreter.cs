@@ -58,10 +58,10 @@ namespace PreProcessorAddon
             var file = allfiles.Where(x => x.Name == mainName || x.Name == mainNameToLower); //sollte immer .pg heissen
             if (file.Any()) //und einmalig (gibts pro Ordner nur einmal) sein
             {
-                // This is the text before the first '.' in the full path. It must be built the
+                // This is the full path without its extension. It must be built the
                 // same way as Statement.FolderPath in AddStatements, because variables compare the
                 // two to decide IsMain.
-                MainFilePath = file.First().FullName.Split('.')[0];
+                MainFilePath = Path.ChangeExtension(file.First().FullName, null);
                 // The main file is read first, so its statements lead InputStatements and its
                 // points lead PointList. Where names repeat across files, the first point wins in
                 // the lookups by name.
@@ -221,14 +221,14 @@ namespace PreProcessorAddon
         }
 
         /// <summary>
-        /// folderPath receives the full file name. FolderPath keeps the text before the first '.',
+        /// folderPath receives the full file name. FolderPath keeps it without its extension,
         /// which matches MainFilePath.
         /// </summary>
         public Statement AddStatements(string line, string folderPath)
         {
             Statement st = new Statement();
             st.StatementType = KawasakiStatementCheck.GetStatementType(line);
-            st.FolderPath = folderPath.Split('.')[0];
+            st.FolderPath = Path.ChangeExtension(folderPath, null);
             st.Instruction = line;
             return st;
         }
