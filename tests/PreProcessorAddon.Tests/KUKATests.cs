@@ -1,6 +1,8 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using VisualComponents.Create3D;
 using Xunit;
 
@@ -13,6 +15,8 @@ namespace PreProcessorAddon.Tests
         {
             var preProcessor = new PreProcessor<KUKAInterpreter, KUKASettings> { Name = "KUKA" };
             var folder = TestData.Folder("KUKA", "good");
+            // Point values keep their dot under a comma culture; the next TestData.Folder resets it.
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
             Assert.True(preProcessor.ExecuteProcess(folder, "main", folder, "$config", out var data));
 
             Assert.Equal("main", data.MainRoutine.Header);
@@ -82,6 +86,7 @@ namespace PreProcessorAddon.Tests
             preProcessor.Interpreter.SetToolStatement(main[2], setTool, robot, names, data.UsedTools);
             Assert.Same(robot.RobotController.Tools[1], setTool.Tool);
             Assert.Equal(200.0, setTool.Position.Pz);
+            Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
         }
 
         [Fact]
