@@ -966,8 +966,8 @@ namespace PreProcessorAddon
                         string instruction = inputStatements[i].Instruction;
 
                         // Example: "  9:  R[1]=5 ;" gives target "R[1]" and value "5"; a "$"
-                        // prefix is dropped from the target. TypeOfValue is always "String", since
-                        // value is a string. Only the first assignment to a name is registered,
+                        // prefix is dropped from the target. TypeOfValue follows the value text, such
+                        // as "int". Only the first assignment to a name is registered,
                         // compared case-insensitively, and its value, file and routine are kept.
                         string[] splittedInstruction = instruction.Split(':',';');
 
@@ -978,10 +978,8 @@ namespace PreProcessorAddon
                             {
                                 string value = valueInstruction[1].Trim();
 
-                                Type typeOfValue = value.GetType();
-
                                 newStatement.Value = value;
-                                newStatement.TypeOfValue = typeOfValue.Name;
+                                newStatement.TypeOfValue = PropertyToInputType.GetVariableType(value);
                                 
                                 string[] targetName = valueInstruction[0].Split('$');
 

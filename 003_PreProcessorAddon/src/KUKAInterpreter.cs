@@ -781,10 +781,8 @@ namespace PreProcessorAddon
                                 var value = splittedStatements[1].Trim();
                                 statement.Target = ChangeIfGlobal(target);
                                 statement.Value = ChangeIfGlobal(value);
-                                // Value was just set from a string, so this always records
-                                // "String".
-                                Type type = statement.Value.GetType();
-                                statement.TypeOfValue = type.Name;
+                                // TypeOfValue follows the value text: "int", "double", "bool" or "string".
+                                statement.TypeOfValue = PropertyToInputType.GetVariableType(statement.Value);
                                 // Only the first assignment to a name, compared without case,
                                 // creates a Variable; later assignments do not change it. Names
                                 // already declared in a DAT file are not added again.

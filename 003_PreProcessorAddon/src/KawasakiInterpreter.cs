@@ -757,9 +757,8 @@ namespace PreProcessorAddon
                             line.Target = target;
                             line.Value = value;
 
-                            // value is always a string here, so TypeOfValue is always "String".
-                            Type typeOfValue = value.GetType();
-                            line.TypeOfValue = typeOfValue.Name;
+                            // TypeOfValue follows the value text: "int", "double", "bool" or "string".
+                            line.TypeOfValue = PropertyToInputType.GetVariableType(value);
 
                             // Only the first assignment to a name creates a Variable. Later
                             // assignments still emit a statement, but the Variable keeps the first

@@ -611,9 +611,8 @@ namespace PreProcessorAddon
                         statement.Target = newName;
                         statement.Value = newValue;
 
-                        // newValue is a string, so TypeOfValue is always "String".
-                        Type myType = newValue.GetType();
-                        statement.TypeOfValue = myType.Name;
+                        // TypeOfValue follows the value text: "int", "double", "bool" or "string".
+                        statement.TypeOfValue = PropertyToInputType.GetVariableType(newValue);
 
                         // Variables are matched by name only, across files and routines. Only the
                         // first assignment of a name is stored; later ones still produce

@@ -578,9 +578,8 @@ namespace PreProcessorAddon
                                 string value = setProp[1].Trim();
                                 item.Target = name;
                                 item.Value = value;
-                                // value is a string here, so TypeOfValue is always "String".
-                                var typeOfValue = value.GetType();
-                                item.TypeOfValue = typeOfValue.Name;
+                                // TypeOfValue follows the value text: "int", "double", "bool" or "string".
+                                item.TypeOfValue = PropertyToInputType.GetVariableType(value);
 
                                 if (!string.IsNullOrEmpty(item.Target) && !string.IsNullOrEmpty(item.Value))
                                 {
