@@ -59,6 +59,10 @@ namespace PreProcessorAddon.Tests
             Assert.Equal(400.0, motion.Positions[0].TransformationInReference.Px, 6);
             Assert.Equal(-100.0, motion.Positions[0].TransformationInReference.Py, 6);
             Assert.Equal(300.0, motion.Positions[0].TransformationInReference.Pz, 6);
+            // The lift in pick has no rotation, so its pose keeps the identity orientation.
+            var lift = new SimLinearMotionStatement();
+            preProcessor.Interpreter.SetMotionStatements(call.InnerStatements[9], lift, robot, null, data.UsedBases, data.UsedTools);
+            Assert.Equal(1.0, lift.Positions[0].TransformationInReference.Az);
             // A movej without v= still carries its joints and its a=.
             var joint = new SimJointMotionStatement();
             preProcessor.Interpreter.SetMotionStatements(main[10], joint, robot, null, data.UsedBases, data.UsedTools);

@@ -72,13 +72,13 @@ namespace VisualComponents.Create3D
         }
 
         /// <summary>
-        /// X, Y, Z give the axis (normalised here) and W the angle in degrees. A zero or undefined
-        /// axis gives no rotation.
+        /// X, Y, Z give the axis (normalised here) and W the angle in degrees. A zero axis gives no
+        /// rotation.
         /// </summary>
         public void SetAxisAngle(Vector3 axisAngle)
         {
             double n = Math.Sqrt(axisAngle.X * axisAngle.X + axisAngle.Y * axisAngle.Y + axisAngle.Z * axisAngle.Z);
-            if (n == 0 || double.IsNaN(n) || double.IsNaN(axisAngle.W))
+            if (n == 0)
             {
                 SetRotation(Identity());
                 return;
