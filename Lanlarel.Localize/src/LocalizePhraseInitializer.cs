@@ -33,7 +33,7 @@ namespace Lanlarel.Localize
 
             if (string.IsNullOrEmpty(languageFilename))
             {
-                sourceLcid = 1033;
+                sourceLcid = Globals.CONSTDEFAULTSOURCELCID;
                 languageFilenameIntern = null;
                 return;
             }
@@ -110,7 +110,7 @@ namespace Lanlarel.Localize
         /// </summary>
         internal static IDictionary<string, string> ExtendDictionary(short lcid, LocalizeDictionary existingDict)
         {
-            var dictNew = ReadTranslationsFromFile(lcid);
+            var localizedPhrases = ReadTranslationsFromFile(lcid);
 
             foreach (var translation in existingDict.GetTranslations())
             {
@@ -120,10 +120,10 @@ namespace Lanlarel.Localize
                 localizedPhrase.SourcePhrase = translation.SourcePhrase;
                 localizedPhrase.TargetPhrase = translation.TargetPhrase;
 
-                dictNew.Add(localizedPhrase);
+                localizedPhrases.Add(localizedPhrase);
             }
 
-            return ReplacePhrasesFromExternRepository(lcid, dictNew);
+            return ReplacePhrasesFromExternRepository(lcid, localizedPhrases);
         }
 
         private static IList<ILocalizedPhrase> ReadTranslationsFromFile(short lcid)

@@ -23,7 +23,7 @@ namespace Lanlarel.Localize
             try
             {
                 // Only checks that the culture exists; the instance is not used.
-                var culture = new CultureInfo(fallback);
+                new CultureInfo(fallback);
                 fallbackLcid = fallback;
                 return true;
             }

@@ -130,8 +130,7 @@ namespace Lanlarel.Localize
             // Lets the host supply its own ILocalizedPhrase type.
             if (Input.ResolveLocalizedPhrase == null)
             {
-                ILocalizedPhrase phrase = new LocalizedPhrase();
-                return phrase;
+                return new LocalizedPhrase();
             }
 
             return Input.ResolveLocalizedPhrase();
@@ -189,8 +188,7 @@ namespace Lanlarel.Localize
             using (var csv = new CsvReader(reader, true, ';', '"', '"', CsvReader.DefaultCommentCharacter,
                 ValueTrimmingOptions.QuotedOnly))
             {
-                var headers = csv.GetFieldHeaders();
-                return headers;
+                return csv.GetFieldHeaders();
             }
         }
     }

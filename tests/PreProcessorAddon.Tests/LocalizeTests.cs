@@ -17,7 +17,7 @@ namespace PreProcessorAddon.Tests
         private const string Assembly = "PreProcessorAddon.Tests";
         private const string Namespace = "PreProcessorAddon.Tests.Tables";
 
-        private static string T(short lcid, string key) => new LocalizedString(lcid, key);
+        private static string Translate(short lcid, string key) => new LocalizedString(lcid, key);
 
         private class Phrase : ILocalizedPhrase
         {
@@ -34,11 +34,11 @@ namespace PreProcessorAddon.Tests
             // The hooks build the phrases and may add rows; per-culture files have source LCID 1033.
             Module.Register(Assembly, Namespace, () => new Phrase(), (phrases, source, target) => phrases
                 .Concat(new[] { new Phrase { SourcePhrase = "Hook", TargetPhrase = phrases[0].GetType().Name + source + ">" + target } }).ToList());
-            Assert.Equal("Phrase1033>1031", T(1031, "Hook"));
+            Assert.Equal("Phrase1033>1031", Translate(1031, "Hook"));
             Module.Register(Assembly, Namespace, null, null);
-            Assert.Equal("Speichern", T(1031, "Save"));
-            Assert.Equal("--Missing--", T(1031, "Missing"));
-            Assert.Equal("Missing", T(1033, "Missing"));
+            Assert.Equal("Speichern", Translate(1031, "Save"));
+            Assert.Equal("--Missing--", Translate(1031, "Missing"));
+            Assert.Equal("Missing", Translate(1033, "Missing"));
             Assert.Throws<NotImplementedException>(() => LocalizedString.GetSupportedLCIDS());
 
             var saved = Thread.CurrentThread.CurrentUICulture;
@@ -61,9 +61,9 @@ namespace PreProcessorAddon.Tests
             LocalizedString.Init(Assembly, Namespace, null, null, "Multi");
             Assert.Equal(new[] { 3079, 1031, 3084, 1036 }, LocalizedString.GetSupportedLCIDS());
             Assert.Equal(new[] { "de-AT", "de-DE", "fr-CA", "fr-FR" }, LocalizedString.GetSupportedLanguages());
-            Assert.Equal("Speichern", T(1031, "Save"));
-            Assert.Equal("Enregistrer", T(1036, "Save"));
-            Assert.Equal("Sichern", T(2055, "Save"));   // de-CH takes the first German column
+            Assert.Equal("Speichern", Translate(1031, "Save"));
+            Assert.Equal("Enregistrer", Translate(1036, "Save"));
+            Assert.Equal("Sichern", Translate(2055, "Save"));   // de-CH takes the first German column
         }
 
         [Fact]
@@ -72,14 +72,14 @@ namespace PreProcessorAddon.Tests
             // ru-RU is not in the header; as its own fallback nothing else is looked up.
             LocalizedString.Reset();
             LocalizedString.Init(Assembly, Namespace, null, null, "Multi", 1049);
-            Assert.Equal("--Save--", T(1049, "Save"));
+            Assert.Equal("--Save--", Translate(1049, "Save"));
             Assert.Empty(Module.GetTranslations(1049));
-            Assert.Equal("--Only German--", T(1036, "Only German"));
+            Assert.Equal("--Only German--", Translate(1036, "Only German"));
 
             LocalizedString.Init(Assembly, Namespace, null, null, "Multi", 1031);
-            Assert.Equal("Speichern", T(1049, "Save"));
-            Assert.Equal("Nur Deutsch", T(1036, "Only German"));
-            Assert.Equal("--Missing--", T(1031, "Missing"));
+            Assert.Equal("Speichern", Translate(1049, "Save"));
+            Assert.Equal("Nur Deutsch", Translate(1036, "Only German"));
+            Assert.Equal("--Missing--", Translate(1031, "Missing"));
             Assert.Null(Module.GetTranslations(1036).Single(x => x.SourcePhrase == "Only German").TargetPhrase);
             var withFallback = Module.GetTranslations(1036, true, 1031).ToDictionary(x => x.SourcePhrase, x => x.TargetPhrase);
             Assert.Equal("Nur Deutsch", withFallback["Only German"]);
@@ -96,9 +96,9 @@ namespace PreProcessorAddon.Tests
             LocalizedString.AddOrChangeTranslations(1036, french);
             Module.Register(Assembly, Namespace, null, null);
 
-            Assert.Equal("Entfernen", T(1031, "Delete"));
-            Assert.Equal("Speichern", T(1031, "Save"));
-            Assert.Equal("Enregistrer", T(1036, "Save"));
+            Assert.Equal("Entfernen", Translate(1031, "Delete"));
+            Assert.Equal("Speichern", Translate(1031, "Save"));
+            Assert.Equal("Enregistrer", Translate(1036, "Save"));
             Assert.Equal("Löschen", Module.GetTranslations(1031).Single(x => x.SourcePhrase == "Delete").TargetPhrase);
         }
     }
