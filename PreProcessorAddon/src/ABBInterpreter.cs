@@ -46,18 +46,16 @@ namespace PreProcessorAddon
             this.RobotProgramData.FillPoints(ToolBasePoints);
             AssignPointsToStatements();
 
-            CombinedStatements = CreateCombinedStatements(InputStatements).ToList();
+            CombinedStatements = CreateCombinedStatements(InputStatements);
 
             if (!string.IsNullOrEmpty(this.RobotProgramData.ErrorMessage))
             {
                 return false;
             }
           
-            var statements = new List<Statement>();
-            statements= CombinedStatements.ToList();
+            var statements = CombinedStatements.ToList();
 
-            var statementsWithIfs = new List<Statement>();
-            statementsWithIfs = AssignIfStatements(statements);
+            var statementsWithIfs = AssignIfStatements(statements);
 
             if (!string.IsNullOrEmpty(this.RobotProgramData.ErrorMessage))
             {
@@ -121,8 +119,7 @@ namespace PreProcessorAddon
         public List<Statement> CreateCombinedStatements(List<Statement> statements, string nameOfRoutine="")
         {
             bool isMainRoutine = false;
-            List<Statement> inputStatements = new List<Statement>();
-            inputStatements = statements.ToList();
+            List<Statement> inputStatements = statements.ToList();
             List<Statement> result = new List<Statement>();
 
             int count = inputStatements.Count();
@@ -157,11 +154,9 @@ namespace PreProcessorAddon
                             else
                                 currentStatement.Value = "true";
 
-                            var success = int.TryParse(id, out int result1);
-
-                            if (success)
+                            if (int.TryParse(id, out int port))
                             {
-                                currentStatement.Port = result1;
+                                currentStatement.Port = port;
                             }
                             else
                             {
@@ -175,9 +170,9 @@ namespace PreProcessorAddon
                     case StatementType.ICallStatement:
 
                         //insert subroutine code                        
-                        var splittedinstruction = inputStatements[i].Instruction.Split(';')[0].TrimStart();
-                        string text = "PROC " + splittedinstruction + "()";
-                        string otherText = "PROC " + splittedinstruction + "( )";
+                        var subroutineName = inputStatements[i].Instruction.Split(';')[0].TrimStart();
+                        string text = "PROC " + subroutineName + "()";
+                        string otherText = "PROC " + subroutineName + "( )";
                         var startOfRoutine = GetStartOfSubRoutineDefinition(text, otherText);
 
                         if (startOfRoutine < 0)
@@ -195,13 +190,13 @@ namespace PreProcessorAddon
                             this.RobotProgramData.ErrorMessage=Labels.ErrorDuringInterpretation + Labels.ErrorNoEndForSubRoutine;
                             break;
                         }
-                        currentStatement.Instruction = splittedinstruction;                               
+                        currentStatement.Instruction = subroutineName;                               
                         List<Statement> listOfStatements = new List<Statement>();
                         for (int j = startOfRoutine + 1; j < endOfRoutine; j++)
                         {
                             listOfStatements.Add(InputStatements[j]);
                         }
-                        var innerStatements = CreateCombinedStatements(listOfStatements,splittedinstruction).ToList();
+                        var innerStatements = CreateCombinedStatements(listOfStatements,subroutineName);
                         foreach (var ist in innerStatements)
                         {
                             currentStatement.InnerStatements.Add(ist);
@@ -230,9 +225,8 @@ namespace PreProcessorAddon
                             firstIndex = 0;
                         }
                         var loc = inputStatements[i].Instruction.Split(':', '=');
-                        string name1 = loc[0];
                         Point pos = new Point();
-                        pos.PointName = name1;
+                        pos.PointName = loc[0];
 
 
                         if (loc.Count() > 2)
@@ -247,31 +241,29 @@ namespace PreProcessorAddon
                         var del = inputStatements[i].Instruction.Split(' ');
                         if (del.Count() > 1)
                         {
-                            string instr = del[1].Split(';')[0];
-
-                            currentStatement.Instruction = instr;
+                            currentStatement.Instruction = del[1].Split(';')[0];
                         }
                         result.Add(currentStatement);
                         break;
                     case StatementType.IWaitDigitalInputStatement:
                         string line = inputStatements[i].Instruction;
-                        string[] _splittedLine = line.Split(';')[0].Split(new[] { ' ' }, 2);
-                        if (_splittedLine.Count() > 1)
+                        string[] waitParts = line.Split(';')[0].Split(new[] { ' ' }, 2);
+                        if (waitParts.Count() > 1)
                         {
-                            var s = _splittedLine[1];
-                            _splittedLine = s.Split(',');
-                            string _id = _splittedLine[0].Substring(2);
-                            string _state = _splittedLine.Last().Trim();
-                            if (_state == "0")
-                                _state = "False";
+                            var s = waitParts[1];
+                            waitParts = s.Split(',');
+                            string id = waitParts[0].Substring(2);
+                            string state = waitParts.Last().Trim();
+                            if (state == "0")
+                                state = "False";
                             else
-                                _state = "True";
+                                state = "True";
 
-                            currentStatement.Value = _state;
+                            currentStatement.Value = state;
 
-                            if (int.TryParse(_id, out int _port))
+                            if (int.TryParse(id, out int port))
                             {
-                                currentStatement.Port = _port;
+                                currentStatement.Port = port;
                             }
                             else
                             {
@@ -300,9 +292,9 @@ namespace PreProcessorAddon
                         break;
                     case StatementType.ISetPropertyStatement:
 
-                        string name = inputStatements[i].Instruction;
+                        string instruction = inputStatements[i].Instruction;
 
-                        var nameParts = name.Split('=', ':');
+                        var nameParts = instruction.Split('=', ':');
                         string setName = nameParts[0].Trim();
                         currentStatement.Target = setName;
 
@@ -320,20 +312,20 @@ namespace PreProcessorAddon
                         var foundInVar = VariableList.Where(x => x.Name == currentStatement.Target).Any();
                         if (!foundInVar)
                         {
-                            Variable var = new Variable();
-                            var.Name = currentStatement.Target;
-                            var.Value = currentStatement.Value;
-                            var.FolderPath = currentStatement.FolderPath;
+                            Variable variable = new Variable();
+                            variable.Name = currentStatement.Target;
+                            variable.Value = currentStatement.Value;
+                            variable.FolderPath = currentStatement.FolderPath;
                             if (currentStatement.FolderPath == MainFilePath && string.IsNullOrEmpty(currentStatement.RoutineName))
                             {
-                                var.IsMain = true;
+                                variable.IsMain = true;
                             }
                             else
                             {
-                                var.IsMain = false;
-                                var.RoutineName = currentStatement.RoutineName;
+                                variable.IsMain = false;
+                                variable.RoutineName = currentStatement.RoutineName;
                             }
-                            VariableList.Add(var);
+                            VariableList.Add(variable);
                         }
 
                         result.Add(currentStatement);
@@ -358,8 +350,7 @@ namespace PreProcessorAddon
                             if (!isMainRoutine)
                             {
                                 isMainRoutine = true;
-                                string instr = inputStatements[i].Instruction;
-                                var mainProc = instr.Split(' ','(');
+                                var mainProc = inputStatements[i].Instruction.Split(' ','(');
                                 this.RobotProgramData.MainRoutine.Header = mainProc[1];
                             }
                             else
@@ -383,15 +374,12 @@ namespace PreProcessorAddon
 
         public int GetStartOfSubRoutineDefinition(string name, string otherName)
         {
-            var index = InputStatements.FindIndex(x => x.Instruction == name||x.Instruction==otherName);
-            return index;
+            return InputStatements.FindIndex(x => x.Instruction == name||x.Instruction==otherName);
         }
 
         public int GetEndOfSubRoutineDefinition(int start)
         {
-            var index = InputStatements.FindIndex(start + 1, x => x.StatementType == StatementType.IEndStatement);
-
-            return index;
+            return InputStatements.FindIndex(start + 1, x => x.StatementType == StatementType.IEndStatement);
         }
 
         public List<Statement> AssignIfStatements(List<Statement> statementsToSort)
@@ -511,42 +499,34 @@ namespace PreProcessorAddon
 
         public string GetWhileCondition(string line)
         {
-            string condition = "True";
+            var conditionText = line.Split('!')[0].Trim().Substring(6).Trim();
 
-            var condParts = line.Split('!')[0].Trim().Substring(6).Trim();
-
-            string temp = condParts.Remove(condParts.Count() - 2).Trim();
-            temp=temp.Replace(" AND ", " && ");
-            temp=temp.Replace(" and ", " && ");
-            temp=temp.Replace(" OR ", " || ");
-            temp=temp.Replace(" or ", " || ");
-            temp=temp.Replace(" NOT ", " ! ");
-            temp=temp.Replace(" not ", " ! ");
-            temp=temp.Replace(" <> ", " != ");
-            condition = temp;
+            string condition = conditionText.Remove(conditionText.Count() - 2).Trim();
+            condition=condition.Replace(" AND ", " && ");
+            condition=condition.Replace(" and ", " && ");
+            condition=condition.Replace(" OR ", " || ");
+            condition=condition.Replace(" or ", " || ");
+            condition=condition.Replace(" NOT ", " ! ");
+            condition=condition.Replace(" not ", " ! ");
+            condition=condition.Replace(" <> ", " != ");
 
             return condition;
         }
 
         public string GetIfCondition(string line)
         {
-            string condition = "True";
+            var conditionText = line.Split('!')[0].Trim();
 
-            var condParts = line.Split('!')[0].Trim();
+            string condition = conditionText.Remove(conditionText.Count() - 4).Trim();
+            condition=condition.Replace(" AND ", " && ");
+            condition=condition.Replace(" and ", " && ");
+            condition=condition.Replace(" OR ", " || ");
+            condition=condition.Replace(" or ", " || ");
+            condition=condition.Replace(" NOT ", " ! ");
+            condition=condition.Replace(" not ", " ! ");
+            condition=condition.Replace(" <> ", " != ");
 
-            string temp = condParts.Remove(condParts.Count() - 4).Trim();
-            temp=temp.Replace(" AND ", " && ");
-            temp=temp.Replace(" and ", " && ");
-            temp=temp.Replace(" OR ", " || ");
-            temp=temp.Replace(" or ", " || ");
-            temp=temp.Replace(" NOT ", " ! ");
-            temp=temp.Replace(" not ", " ! ");
-            temp=temp.Replace(" <> ", " != ");
-            var temp1 = temp.Substring(2).Trim();
-
-            condition = temp1;
-
-            return condition;
+            return condition.Substring(2).Trim();
         }
 
         public int SearchForEndWhile(List<Statement> listToSearch, int startIndex)
@@ -644,8 +624,8 @@ namespace PreProcessorAddon
             string instruction = statement.Instruction;
             string[] instructionSplitted = instruction.Split(';')[0].Split(new[] { ' ' }, 2);
 
-            string point = instructionSplitted[1];
-            instructionSplitted = point.Replace(" ", "").Split(',', '\\', ':', '=');
+            string arguments = instructionSplitted[1];
+            instructionSplitted = arguments.Replace(" ", "").Split(',', '\\', ':', '=');
             string name = instructionSplitted[0];
 
             if (!statement.Points.Any())
@@ -730,9 +710,7 @@ namespace PreProcessorAddon
             {              
                 foreach (var point in PointList)
                 {
-                    var linearStatementContainsPoint = statement.Instruction.Contains(point.PointName);
-
-                    if (linearStatementContainsPoint)
+                    if (statement.Instruction.Contains(point.PointName))
                     {
                         statement.Points.Add(point);
                     }
