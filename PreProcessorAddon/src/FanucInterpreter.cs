@@ -239,9 +239,7 @@ namespace PreProcessorAddon
                 removedEnd = removedEnd.Replace(" not ", " ! ");
                 removedEnd = removedEnd.Replace(" <> ", " != ");
 
-                string removedStart = removedEnd.Trim().Substring(2).Trim();
-
-                conditionToReturn = removedStart;
+                conditionToReturn = removedEnd.Trim().Substring(2).Trim();
 
                 if (conditionToReturn.StartsWith("(") && conditionToReturn.EndsWith(")"))
                 {
@@ -386,20 +384,18 @@ namespace PreProcessorAddon
                 AssignPointsToStatements();
 
                 //Fourth: Combine statements with subroutine-statements
-                CombinedStatements = CreateCombinedStatements(InputStatements).ToList();
+                CombinedStatements = CreateCombinedStatements(InputStatements);
 
                 if (!string.IsNullOrEmpty(RobotProgramData.ErrorMessage))
                 {
                     return interpretSuccess;
                 }
                 //Fifth: Assign if statements
-                List<Statement> helperStatements = new List<Statement>();
                 // ToList copies the list, not the statements. AssignIfStatements writes nested
                 // lists into the existing call statements, so CombinedStatements sees those
                 // changes too.
-                helperStatements = CombinedStatements.ToList();
-                List<Statement> assignedStatements = new List<Statement>();
-                assignedStatements = AssignIfStatements(helperStatements);
+                List<Statement> helperStatements = CombinedStatements.ToList();
+                List<Statement> assignedStatements = AssignIfStatements(helperStatements);
                 if (!string.IsNullOrEmpty(RobotProgramData.ErrorMessage))
                 {
                     return interpretSuccess;
@@ -440,7 +436,7 @@ namespace PreProcessorAddon
                     lines.Add(reader.ReadLine());
                 }
             }
-            List<string> tempLines = new List<string>();
+            List<string> pointLines = new List<string>();
             List<string> statementLines = new List<string>();
             bool openPoints = false;
             bool openStatements = false;
@@ -476,23 +472,23 @@ namespace PreProcessorAddon
                     }
                     else if (openPoints)
                     {
-                        tempLines.Add(lineWithoutStartBlanks);
+                        pointLines.Add(lineWithoutStartBlanks);
                     }
                 }
             }
 
             //LoadPoints
-            for (var i = 0; i < tempLines.Count(); i++)
+            for (var i = 0; i < pointLines.Count(); i++)
             {
-                if (tempLines[i].StartsWith("P["))
+                if (pointLines[i].StartsWith("P["))
                 {
-                    int index = SearchForEndPos(tempLines, i);
+                    int index = SearchForEndPos(pointLines, i);
                     // SearchForEndPos starts at i, whose line begins with "P[", so any match lies
                     // after it, and index > 0 means a closing "};" was found. Jumping i there
                     // skips the point's body lines.
                     if (index > 0)
                     {
-                        Point point = AddPoint(tempLines, i);
+                        Point point = AddPoint(pointLines, i);
                         point.FolderPath = Path.ChangeExtension(fileName, null);
                         PointList.Add(point);
                         i = index;
@@ -536,11 +532,11 @@ namespace PreProcessorAddon
 
         public Statement AddStatements(string line, string folderPath)
         {
-            Statement tempStatement = new Statement();
-            tempStatement.StatementType = FANUCStatementCheck.GetStatementType(line);
-            tempStatement.Instruction = line;
-            tempStatement.FolderPath = Path.ChangeExtension(folderPath, null);
-            return tempStatement;
+            Statement statement = new Statement();
+            statement.StatementType = FANUCStatementCheck.GetStatementType(line);
+            statement.Instruction = line;
+            statement.FolderPath = Path.ChangeExtension(folderPath, null);
+            return statement;
         }
 
         /// <summary>
@@ -559,11 +555,10 @@ namespace PreProcessorAddon
             {
                 if (start + 4 < lines.Count())
                 {
-                    string pointName = beforeBracket[0];
-                    point.PointName = pointName;
+                    point.PointName = beforeBracket[0];
                     string frameLine = lines[start + 2];
 
-                    string tPositionLine = lines[start + 3];
+                    string positionLine = lines[start + 3];
                     string cartesianLine = lines[start + 4];
 
                     string[] frameInitialSplit = frameLine.TrimStart().Split(':');
@@ -582,27 +577,27 @@ namespace PreProcessorAddon
                         // below throws. Example: "X = 1500.000 mm" yields "1500.000 mm" after '=',
                         // and the part before the space is parsed with a dot as decimal separator
                         // under any culture.
-                        string[] cartesian = tPositionLine.TrimStart().Split(',');
-                        string[] cartesianInXLine = cartesian[0].TrimStart().Split('=');
+                        string[] cartesian = positionLine.TrimStart().Split(',');
+                        string[] fieldParts = cartesian[0].TrimStart().Split('=');
                         string value = "";
                         double valueInX = 0;
                         double valueInY = 0;
                         double valueInZ = 0;
-                        if (cartesianInXLine.Count() > 1)
+                        if (fieldParts.Count() > 1)
                         {
-                            value = cartesianInXLine[1].Trim();
+                            value = fieldParts[1].Trim();
                             valueInX = double.Parse(value.Split(' ')[0], CultureInfo.InvariantCulture);
                         }
-                        cartesianInXLine = cartesian[1].TrimStart().Split('=');
-                        if (cartesianInXLine.Count() > 1)
+                        fieldParts = cartesian[1].TrimStart().Split('=');
+                        if (fieldParts.Count() > 1)
                         {
-                            value = cartesianInXLine[1].Trim();
+                            value = fieldParts[1].Trim();
                             valueInY = double.Parse(value.Split(' ')[0], CultureInfo.InvariantCulture);
                         }
-                        cartesianInXLine = cartesian[2].TrimStart().Split('=');
-                        if (cartesianInXLine.Count() > 1)
+                        fieldParts = cartesian[2].TrimStart().Split('=');
+                        if (fieldParts.Count() > 1)
                         {
-                            value = cartesianInXLine[1].Trim();
+                            value = fieldParts[1].Trim();
                             valueInZ = double.Parse(value.Split(' ')[0], CultureInfo.InvariantCulture);
                         }
 
@@ -611,22 +606,22 @@ namespace PreProcessorAddon
                         point.Z = valueInZ;
 
                         cartesian = cartesianLine.TrimStart().Split(',');
-                        cartesianInXLine = cartesian[0].TrimStart().Split('=');
-                        if (cartesianInXLine.Count() > 1)
+                        fieldParts = cartesian[0].TrimStart().Split('=');
+                        if (fieldParts.Count() > 1)
                         {
-                            value = cartesianInXLine[1].Trim();
+                            value = fieldParts[1].Trim();
                             valueInX = double.Parse(value.Split(' ')[0], CultureInfo.InvariantCulture);
                         }
-                        cartesianInXLine = cartesian[1].TrimStart().Split('=');
-                        if (cartesianInXLine.Count() > 1)
+                        fieldParts = cartesian[1].TrimStart().Split('=');
+                        if (fieldParts.Count() > 1)
                         {
-                            value = cartesianInXLine[1].Trim();
+                            value = fieldParts[1].Trim();
                             valueInY = double.Parse(value.Split(' ')[0], CultureInfo.InvariantCulture);
                         }
-                        cartesianInXLine = cartesian[2].TrimStart().Split('=');
-                        if (cartesianInXLine.Count() > 1)
+                        fieldParts = cartesian[2].TrimStart().Split('=');
+                        if (fieldParts.Count() > 1)
                         {
-                            value = cartesianInXLine[1].Trim();
+                            value = fieldParts[1].Trim();
                             valueInZ = double.Parse(value.Split(' ')[0], CultureInfo.InvariantCulture);
                         }
 
@@ -646,8 +641,7 @@ namespace PreProcessorAddon
         /// </summary>
         public List<Statement> CreateCombinedStatements(List<Statement> statements, string nameOfRoutine = "")
         {
-            List<Statement> inputStatements = new List<Statement>();
-            inputStatements = statements.ToList();
+            List<Statement> inputStatements = statements.ToList();
             List<Statement> returnStatements = new List<Statement>();
             int count = inputStatements.Count();
             bool progInitialized = false;
@@ -713,14 +707,14 @@ namespace PreProcessorAddon
                     {
                         // Example: "  2:  CALL SUB1 ;" gives "SUB1". Without a second word the
                         // name stays "subRoutine".
-                        string[] spaceSplitted = inputStatements[i].Instruction.Split(':');
+                        string[] colonParts = inputStatements[i].Instruction.Split(':');
                         string subroutineName = "subRoutine";
-                        if (spaceSplitted.Count() > 1)
+                        if (colonParts.Count() > 1)
                         {
-                            string spS = spaceSplitted[1].Trim();
-                            if (spS.Split(' ').Count() > 1)
+                            string callText = colonParts[1].Trim();
+                            if (callText.Split(' ').Count() > 1)
                             {
-                                subroutineName = spS.Split(' ')[1].Trim();
+                                subroutineName = callText.Split(' ')[1].Trim();
                             }
                         }
 
@@ -751,7 +745,7 @@ namespace PreProcessorAddon
                                     statementsOfSubRoutine.Add(InputStatements[j]);
                                 }
                                 List<Statement> combinedStatements =
-                                    CreateCombinedStatements(statementsOfSubRoutine, subroutineName).ToList();
+                                    CreateCombinedStatements(statementsOfSubRoutine, subroutineName);
 
                                 foreach (Statement s in combinedStatements)
                                 {
@@ -800,23 +794,22 @@ namespace PreProcessorAddon
                     {
                         newStatement.StatementType = StatementType.ISetToolStatement;
 
-                        string s = inputStatements[i].Instruction;
-                        string[] a = s.Split('=');
+                        string[] parts = inputStatements[i].Instruction.Split('=');
 
-                        if (a.Count() > 1)
+                        if (parts.Count() > 1)
                         {
-                            string b = a[1].Split(';')[0].Trim();
+                            string number = parts[1].Split(';')[0].Trim();
 
-                            if (string.IsNullOrEmpty(b))
+                            if (string.IsNullOrEmpty(number))
                             {
-                                b = "0";
+                                number = "0";
                             }
 
                             Point toolPoint = new Point();
-                            toolPoint.PointName = b;
+                            toolPoint.PointName = number;
                             newStatement.Points.Add(toolPoint);
 
-                            string toolName = "Utool" + b;
+                            string toolName = "Utool" + number;
 
                             if (!UsedTools.Any(x => x == toolName))
                             {
@@ -837,23 +830,22 @@ namespace PreProcessorAddon
                         newStatement.StatementType = StatementType.ISetBaseStatement;
                         newStatement.Instruction = inputStatements[i].Instruction;
 
-                        string s = inputStatements[i].Instruction;
-                        string[] a = s.Split('=');
+                        string[] parts = inputStatements[i].Instruction.Split('=');
 
-                        if (a.Count() > 1)
+                        if (parts.Count() > 1)
                         {
-                            string b = a[1].Split(';')[0].Trim();
+                            string number = parts[1].Split(';')[0].Trim();
 
-                            if (string.IsNullOrEmpty(b))
+                            if (string.IsNullOrEmpty(number))
                             {
-                                b = "0";
+                                number = "0";
                             }
 
                             Point basePoint = new Point();
-                            basePoint.PointName = b;
+                            basePoint.PointName = number;
                             newStatement.Points.Add(basePoint);
 
-                            string baseName = "Uframe" + b;
+                            string baseName = "Uframe" + number;
 
                             if (!UsedBases.Any(x => x == baseName))
                             {
@@ -880,8 +872,7 @@ namespace PreProcessorAddon
 
                         if(splitted.Count() > 1)
                         {
-                            string valueToSet = splitted[1].Trim();
-                            newStatement.Instruction = valueToSet;
+                            newStatement.Instruction = splitted[1].Trim();
                         }
 
                         returnStatements.Add(newStatement);
@@ -1035,8 +1026,7 @@ namespace PreProcessorAddon
                         
                         if(brackets.Length > 1)
                         {
-                            string command = brackets[1];
-                            newStatement.Instruction = command;
+                            newStatement.Instruction = brackets[1];
                         }
 
                         returnStatements.Add(newStatement);
@@ -1079,10 +1069,10 @@ namespace PreProcessorAddon
         public int GetStartOfSubRoutineDefinition(string name)
         {
             int returnValue = -1;
-            int ptr = InputStatements.FindIndex(x => x.StatementType == StatementType.IProgDef && x.Instruction.Substring(5).Trim() == name);
-            if (ptr > -1)
+            int index = InputStatements.FindIndex(x => x.StatementType == StatementType.IProgDef && x.Instruction.Substring(5).Trim() == name);
+            if (index > -1)
             {
-                returnValue = ptr;
+                returnValue = index;
             }
 
             return returnValue;
@@ -1118,13 +1108,13 @@ namespace PreProcessorAddon
                 return;
 
             Point basePoint = statement.Points.First();
-            string point = basePoint.PointName;
-            if (string.IsNullOrEmpty(point))
+            string number = basePoint.PointName;
+            if (string.IsNullOrEmpty(number))
             {
-                point = "0";
+                number = "0";
             }
 
-            string baseName = "Uframe" + point;
+            string baseName = "Uframe" + number;
 
             if (baseName == "Uframe0") //No need to set Frame
                 return;
@@ -1252,13 +1242,13 @@ namespace PreProcessorAddon
                 return;
 
             Point toolPoint = statement.Points.First();
-            string point = toolPoint.PointName;
-            if (string.IsNullOrEmpty(point))
+            string number = toolPoint.PointName;
+            if (string.IsNullOrEmpty(number))
             {
-                point = "0";
+                number = "0";
             }
 
-            string toolName = "Utool" + point;
+            string toolName = "Utool" + number;
 
             if (toolName == "Utool0") //No need to set Tool
                 return;
