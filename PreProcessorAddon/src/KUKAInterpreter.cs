@@ -56,8 +56,7 @@ namespace PreProcessorAddon
 
             if (mainSrc != null && mainSrc.Any() && mainDat != null && mainDat.Any())
             {
-                string filepath = mainSrc.First().FullName;
-                MainFilePath = filepath.Split('\\').Last().Split('.')[0];
+                MainFilePath = mainSrc.First().FullName.Split('\\').Last().Split('.')[0];
                 this.ExtractDATFile(mainDat.First().FullName, true);
                 var listWithoutMainAndFold = datList.Except(mainDat);
 
@@ -72,8 +71,8 @@ namespace PreProcessorAddon
                     string configFilePathDatLow = configFile + ".dat";
                     if (datList.Where(x => x.Name == configFilePathDat || x.Name == configFilePathDatLow || x.Name.ToLower() == confName).Any())
                     {
-                        var mainDat1 = datList.Where(x => x.Name == configFilePathDat || x.Name == configFilePathDatLow || x.Name.ToLower() == confName);
-                        listWithoutMainAndFold = listWithoutMainAndFold.Except(mainDat1);
+                        var configDatFiles = datList.Where(x => x.Name == configFilePathDat || x.Name == configFilePathDatLow || x.Name.ToLower() == confName);
+                        listWithoutMainAndFold = listWithoutMainAndFold.Except(configDatFiles);
                     }
                 }
 
@@ -93,16 +92,16 @@ namespace PreProcessorAddon
 
                 if (!string.IsNullOrEmpty(configFile))
                 {
-                    DirectoryInfo dir1 = new DirectoryInfo(folderConfigPath);
-                    FileInfo[] configFileInfo = dir1.GetFiles();
+                    DirectoryInfo configDir = new DirectoryInfo(folderConfigPath);
+                    FileInfo[] configFileInfo = configDir.GetFiles();
                     
                     string configFilePathDat = configFile + ".DAT";
                     string configFilePathDatLow = configFile + ".dat";
-                    var configFilePath = configFileInfo.Where(x => x.Name == configFilePathDat || x.Name == configFilePathDatLow);
+                    var configFiles = configFileInfo.Where(x => x.Name == configFilePathDat || x.Name == configFilePathDatLow);
                     
-                    if (configFilePath.Any())
+                    if (configFiles.Any())
                     {
-                        this.ExtractConfigFile(configFilePath.First().FullName);
+                        this.ExtractConfigFile(configFiles.First().FullName);
                     }
                 }
 
@@ -174,13 +173,13 @@ namespace PreProcessorAddon
         /// <summary>
         /// Reads a DAT file as ISO-8859-1 and turns its declarations into points and variables.
         /// </summary>
-        private void ExtractDATFile(string folderPath, bool isMain)
+        private void ExtractDATFile(string filePath, bool isMain)
         {
             bool reachedAssigments = false;
             bool isInExternalDeclerations = false;
             bool isInUserExt = false;
             List<string> lines = new List<string>();
-            using (StreamReader reader = new StreamReader(folderPath, Encoding.GetEncoding("iso-8859-1")))
+            using (StreamReader reader = new StreamReader(filePath, Encoding.GetEncoding("iso-8859-1")))
             {
                 while (reader.Peek() > 0)
                 {
@@ -233,17 +232,17 @@ namespace PreProcessorAddon
             }
             // Points are tagged with the file name without its extension, the same form used for a
             // statement's FolderPath, so both can be compared in AssignPointsToStatements.
-            this.AddPoints(pointDataStrings, folderPath.Split('\\').Last().Split('.')[0].Trim(), isMain, false);
+            this.AddPoints(pointDataStrings, filePath.Split('\\').Last().Split('.')[0].Trim(), isMain, false);
         }
 
         /// <summary>
         /// Reads an SRC file as ISO-8859-1 and appends classified statements to StatementListSRC.
         /// </summary>
-        private void ExtractSRCFile(string folderPath, bool isMain)
+        private void ExtractSRCFile(string filePath, bool isMain)
         {
             bool reachedMovements = false;
             List<string> lines = new List<string>();
-            using (StreamReader reader = new StreamReader(folderPath, Encoding.GetEncoding("iso-8859-1")))
+            using (StreamReader reader = new StreamReader(filePath, Encoding.GetEncoding("iso-8859-1")))
             {
                 while (reader.Peek() > 0)
                 {
@@ -298,7 +297,7 @@ namespace PreProcessorAddon
                     Statement newStatement = new Statement(stType);
                     newStatement.StatementType = stType;
                     newStatement.Instruction = currentLine;
-                    newStatement.FolderPath = folderPath.Split('\\').Last().Split('.')[0];
+                    newStatement.FolderPath = filePath.Split('\\').Last().Split('.')[0];
                     StatementListSRC.Add(newStatement);
                 }
             }
@@ -318,7 +317,7 @@ namespace PreProcessorAddon
                     Statement newStatement = new Statement();
                     newStatement.StatementType = stType;
                     newStatement.Instruction = currentLine;
-                    newStatement.FolderPath = folderPath.Split('\\').Last().Split('.')[0];
+                    newStatement.FolderPath = filePath.Split('\\').Last().Split('.')[0];
                     StatementListSRC.Add(newStatement);
                 }
             }
@@ -626,16 +625,16 @@ namespace PreProcessorAddon
                             string nameOfSubRoutine = instruction.Split('(')[0].Trim();
                             statement.Instruction = nameOfSubRoutine;
 
-                            List<Statement> subrRoutine = new List<Statement>();
+                            List<Statement> subRoutineBody = new List<Statement>();
                             // The start and end indices come from StatementListSRC, not from the
                             // list passed in, so the body is copied from the full source list. It
                             // is then combined recursively with the routine name attached.
                             for (int i = startSubRoutine + 1; i < endSubRoutine; i++)
                             {
-                                subrRoutine.Add(StatementListSRC[i]);
+                                subRoutineBody.Add(StatementListSRC[i]);
                             }
 
-                            List<Statement> combinedSubRoutine = CreateCombinedStatements(subrRoutine, nameOfSubRoutine);
+                            List<Statement> combinedSubRoutine = CreateCombinedStatements(subRoutineBody, nameOfSubRoutine);
                             foreach (Statement subStatement in combinedSubRoutine)
                             {
                                 statement.InnerStatements.Add(subStatement);
@@ -1086,27 +1085,27 @@ namespace PreProcessorAddon
         /// </summary>
         public int SearchForEndFold(List<Statement> statements, int startIndex)
         {
-            int elseIfCount = 0;
-            int peaceendIndex = -1;
+            int nestedFolds = 0;
+            int endFoldIndex = -1;
             for (int i = startIndex + 1; i < statements.Count; i++)
             {
                 if (statements[i].StatementType == StatementType.IFoldStatement)
                 {
-                    elseIfCount++;
+                    nestedFolds++;
                 }
                 else if (statements[i].StatementType == StatementType.IEndFoldStatement)
                 {
-                    if (elseIfCount == 0)
+                    if (nestedFolds == 0)
                     {
-                        peaceendIndex = i;
+                        endFoldIndex = i;
                         break;
                     }
 
-                    elseIfCount--;
+                    nestedFolds--;
                 }
             }
 
-            return peaceendIndex;
+            return endFoldIndex;
         }
         
         /// <summary>
@@ -1116,14 +1115,14 @@ namespace PreProcessorAddon
         public int SearchForEndWhile(List<Statement> listToSearch, int startIndex)
         {
             int nestedWhiles = 0;
-            int peaceendIndex = -1;
+            int endWhileIndex = -1;
             for (int i = startIndex + 1; i < listToSearch.Count; i++)
             {
                 if (listToSearch[i].StatementType == StatementType.IEndWhileStatement)
                 {
                     if (nestedWhiles == 0)
                     {
-                        peaceendIndex = i;
+                        endWhileIndex = i;
                         break;
                     }
 
@@ -1135,7 +1134,7 @@ namespace PreProcessorAddon
                 }
             }
 
-            return peaceendIndex;
+            return endWhileIndex;
         }
 
         /// <summary>
@@ -1146,36 +1145,36 @@ namespace PreProcessorAddon
         /// </summary>
         public int SearchForElseOrEndIf(List<Statement> statementsToSort, bool searchForElse, int startIndex)
         {
-            int elseIfCount = 0;
-            int peaceIndex = -1;
+            int nestedIfs = 0;
+            int foundIndex = -1;
             for (int i = startIndex + 1; i < statementsToSort.Count; i++)
             {
                 if (searchForElse)
                 {
                     if (statementsToSort[i].StatementType == StatementType.IIfStatement)
                     {
-                        elseIfCount++;
+                        nestedIfs++;
                     }
                     else if (statementsToSort[i].StatementType == StatementType.IEndIfStatement)
                     {
-                        if (elseIfCount > 0)
+                        if (nestedIfs > 0)
                         {
-                            elseIfCount--;
+                            nestedIfs--;
                         }
                         else
                         {
                             // The ENDIF that closes this IF came before any ELSE at the same
                             // level, so there is no ELSE. -666 is a distinct negative marker that
                             // AddIfStatementToList rejects through its elseIndex > 0 check.
-                            peaceIndex = -666;
+                            foundIndex = -666;
                             break;
                         }
                     }
                     else if (statementsToSort[i].StatementType == StatementType.IElseStatement)
                     {
-                        if (elseIfCount == 0)
+                        if (nestedIfs == 0)
                         {
-                            peaceIndex = i;
+                            foundIndex = i;
                             break;
                         }
                     }
@@ -1184,22 +1183,22 @@ namespace PreProcessorAddon
                 {
                     if (statementsToSort[i].StatementType == StatementType.IIfStatement)
                     {
-                        elseIfCount++;
+                        nestedIfs++;
                     }
                     else if (statementsToSort[i].StatementType == StatementType.IEndIfStatement)
                     {
-                        if (elseIfCount == 0)
+                        if (nestedIfs == 0)
                         {
-                            peaceIndex = i;
+                            foundIndex = i;
                             break;
                         }
 
-                        elseIfCount--;
+                        nestedIfs--;
                     }
                 }
             }
 
-            return peaceIndex;
+            return foundIndex;
         }
 
         /// <summary>
@@ -1216,8 +1215,7 @@ namespace PreProcessorAddon
                 stat.InnerStatements.Add(statements[i]);
             }
 
-            stat = this.AssignPointsToStatements(stat);
-            return stat;
+            return this.AssignPointsToStatements(stat);
         }
 
         public Statement AddIfStatementToList(List<Statement> list, int startIndex, int elseIndex, int endIfIndex)
@@ -1271,7 +1269,6 @@ namespace PreProcessorAddon
 
         public string GetIfCondition(string line)
         {
-            string returnString = "True";
             string[] splittedLine = line.Trim().Split(';');
             // Substring(2) drops the leading "IF" and Remove drops the last four characters, the
             // trailing "THEN". For example, "IF $IN[1]==TRUE THEN ;c" yields "IN[1]==TRUE" after
@@ -1288,8 +1285,7 @@ namespace PreProcessorAddon
             ifCondition = ifCondition.Replace(" not ", " ! ");
             ifCondition = ifCondition.Replace(" <> ", " != ");
             ifCondition = ifCondition.Replace("$", "");
-            returnString = ifCondition;
-            return returnString;
+            return ifCondition;
         }
 
         /// <summary>
@@ -1298,11 +1294,9 @@ namespace PreProcessorAddon
         /// </summary>
         public int GetStartOfSubRoutineDefinition(string name)
         {
-            int peaceIndex = -1;
             string nameCheck = name.Split('(')[0].Trim();
             nameCheck = "DEF " + nameCheck;
-            peaceIndex = StatementListSRC.FindIndex(x => x.Instruction.Split('(')[0].Trim() == nameCheck);
-            return peaceIndex;    
+            return StatementListSRC.FindIndex(x => x.Instruction.Split('(')[0].Trim() == nameCheck);
         }
 
         /// <summary>
@@ -1311,8 +1305,7 @@ namespace PreProcessorAddon
         /// </summary>
         public int GetEndOfSubRoutineDefinition(int start)
         {
-            int peaceIndex = StatementListSRC.FindIndex(start + 1, x => x.StatementType == StatementType.IEndStatement);
-            return peaceIndex;
+            return StatementListSRC.FindIndex(start + 1, x => x.StatementType == StatementType.IEndStatement);
 
         }
 
@@ -1366,7 +1359,7 @@ namespace PreProcessorAddon
                         double[] robotExtAxis = { originalPoint.E1, originalPoint.E2, originalPoint.E3, originalPoint.E4, originalPoint.E5, originalPoint.E6 };
                         (item as IPositionStatement).Positions[0].TransformationInReference = GetMatrix(originalPoint, SelectedRobot);
                         (item as VisualComponents.Create3D.IPositionStatement).Positions[0].SetExternalJoints(robotExtAxis);
-                        (item as VisualComponents.Create3D.IPositionStatement).Positions[0].SetJoints(originalPoint.GetTurnBitsStringFromJointValues(originalPoint.T));
+                        (item as VisualComponents.Create3D.IPositionStatement).Positions[0].SetJoints(originalPoint.GetJointValuesFromTurnBits(originalPoint.T));
                     }
 
                     switch (statement.StatementType)
@@ -1403,7 +1396,7 @@ namespace PreProcessorAddon
                                             if (SelectedRobot.RobotController.Bases.Where(x => x.Name == nameOfBase).Any())
                                             {
                                                 IRobotFrame bse = SelectedRobot.RobotController.Bases.Where(x => x.Name == nameOfBase).First();
-                                                (item as IJointMotionStatement as IPositionStatement).Base = bse;
+                                                (item as IJointMotionStatement).Base = bse;
                                             }
                                         }
                                     }
@@ -1420,7 +1413,7 @@ namespace PreProcessorAddon
                                             if (SelectedRobot.RobotController.Tools.Where(x => x.Name == nameOfTool).Any())
                                             {
                                                 IRobotFrame tol = SelectedRobot.RobotController.Tools.Where(x => x.Name == nameOfTool).First();
-                                                (item as IJointMotionStatement as IPositionStatement).Tool = tol;
+                                                (item as IJointMotionStatement).Tool = tol;
                                             }
                                         }
                                     }
@@ -1433,18 +1426,18 @@ namespace PreProcessorAddon
                                 {
                                     if (motionDatas.BASE_NO != null)
                                     {
-                                        var nameOfEBase = "BASE_DATA[" + motionDatas.BASE_NO + "]";
-                                        if (nameOfEBase != "BASE_DATA[0]")
+                                        var nameOfBase = "BASE_DATA[" + motionDatas.BASE_NO + "]";
+                                        if (nameOfBase != "BASE_DATA[0]")
                                         {
-                                            if (ToolAndBasesName.TryGetValue(nameOfEBase, out string name))
+                                            if (ToolAndBasesName.TryGetValue(nameOfBase, out string name))
                                             {
-                                                nameOfEBase = name;
+                                                nameOfBase = name;
                                             }
 
-                                            if (SelectedRobot.RobotController.Bases.Where(x => x.Name == nameOfEBase).Any())
+                                            if (SelectedRobot.RobotController.Bases.Where(x => x.Name == nameOfBase).Any())
                                             {
-                                                IRobotFrame bse = SelectedRobot.RobotController.Bases.Where(x => x.Name == nameOfEBase).First();
-                                                (item as ILinearMotionStatement as IPositionStatement).Base = bse;
+                                                IRobotFrame bse = SelectedRobot.RobotController.Bases.Where(x => x.Name == nameOfBase).First();
+                                                (item as ILinearMotionStatement).Base = bse;
                                             }
                                         }
                                     }
@@ -1460,8 +1453,8 @@ namespace PreProcessorAddon
 
                                             if (SelectedRobot.RobotController.Tools.Where(x => x.Name == nameOfTool).Any())
                                             {
-                                                IRobotFrame bse = SelectedRobot.RobotController.Tools.Where(x => x.Name == nameOfTool).First();
-                                                (item as ILinearMotionStatement as IPositionStatement).Tool = bse;
+                                                IRobotFrame tol = SelectedRobot.RobotController.Tools.Where(x => x.Name == nameOfTool).First();
+                                                (item as ILinearMotionStatement).Tool = tol;
                                             }
                                         }
                                     }

@@ -277,9 +277,9 @@ namespace PreProcessorAddon
             {
                 VcMessageBox.Show(Labels.UnknownProperty + " " + type + " " + value, true);
             }
-            catch (FormatException e2)
+            catch (FormatException e)
             {
-                VcMessageBox.Show(e2.Message, true);
+                VcMessageBox.Show(e.Message, true);
             }
             catch (Exception e)
             {
@@ -363,46 +363,46 @@ namespace PreProcessorAddon
         /// </summary>
         /// <param name="turningBits"></param>
         /// <returns></returns>
-        public double[] GetTurnBitsStringFromJointValues(int turningBits)
+        public double[] GetJointValuesFromTurnBits(int turningBits)
         {
             // The least significant bit sets index 0 to -1.0 and bit 5 sets index 5. Other entries
             // stay 0. For example, 5 is "000101" and sets indices 0 and 2. Above 63 the string
             // grows past six digits, and only its six leftmost digits are read.
-            var bitString = new Double[6];
+            var jointValues = new Double[6];
 
             var bits = Convert.ToString(turningBits, 2).PadLeft(6, '0');
 
             if (bits[0] == '1')
             {
-                bitString[5] = -1.0;
+                jointValues[5] = -1.0;
             }
 
             if (bits[1] == '1')
             {
-                bitString[4] = -1.0;
+                jointValues[4] = -1.0;
             }
 
             if (bits[2] == '1')
             {
-                bitString[3] = -1.0;
+                jointValues[3] = -1.0;
             }
 
             if (bits[3] == '1')
             {
-                bitString[2] = -1.0;
+                jointValues[2] = -1.0;
             }
 
             if (bits[4] == '1')
             {
-                bitString[1] = -1.0;
+                jointValues[1] = -1.0;
             }
 
             if (bits[5] == '1')
             {
-                bitString[0] = -1.0;
+                jointValues[0] = -1.0;
             }
 
-            return bitString;
+            return jointValues;
         }
 
         /// <summary>
