@@ -82,15 +82,13 @@ namespace PreProcessorAddon
             CombinedStatements = CreateCombinedStatements(InputStatements).ToList();
             if (string.IsNullOrEmpty(this.RobotProgramData.ErrorMessage))
             {
-                List<Statement> combinedWithoutIfs = new List<Statement>();
                 // ToList copies the list but not the statements. The if and while passes write
                 // into Call, If and While objects that CombinedStatements also holds.
-                combinedWithoutIfs = CombinedStatements.ToList();
+                List<Statement> combinedWithoutIfs = CombinedStatements.ToList();
 
-                List<Statement> combinedWithIfs = new List<Statement>();
                 // Ifs are nested before whiles. Each pass reports failure through ErrorMessage,
                 // which is checked before the next pass runs.
-                combinedWithIfs = AssignIfStatements(combinedWithoutIfs);
+                List<Statement> combinedWithIfs = AssignIfStatements(combinedWithoutIfs);
 
                 if (string.IsNullOrEmpty(this.RobotProgramData.ErrorMessage))
                 {
@@ -195,8 +193,7 @@ namespace PreProcessorAddon
             {
                 if (joints)
                 {
-                    string name = splitLine[0];
-                    p.PointName = name;
+                    p.PointName = splitLine[0];
                     p.E1 = double.Parse(splitLine[1], CultureInfo.InvariantCulture);
                     p.E2 = double.Parse(splitLine[2], CultureInfo.InvariantCulture);
                     p.E3 = double.Parse(splitLine[3], CultureInfo.InvariantCulture);
@@ -207,8 +204,7 @@ namespace PreProcessorAddon
                 }
                 else
                 {
-                    string name = splitLine[0];
-                    p.PointName = name;
+                    p.PointName = splitLine[0];
                     p.X = double.Parse(splitLine[1], CultureInfo.InvariantCulture);
                     p.Y = double.Parse(splitLine[2], CultureInfo.InvariantCulture);
                     p.Z = double.Parse(splitLine[3], CultureInfo.InvariantCulture);
@@ -261,8 +257,7 @@ namespace PreProcessorAddon
         /// </summary>
         public List<Statement> CreateCombinedStatements(List<Statement> statements, string nameOfRoutine = "")
         {
-            List<Statement> inputList = new List<Statement>();
-            inputList = statements.ToList();
+            List<Statement> inputList = statements.ToList();
             List<Statement> returnList = new List<Statement>();
             int endOfProgramsDefined;
             int cntValue = inputList.Count();
@@ -598,9 +593,9 @@ namespace PreProcessorAddon
                         // The tool name is the text before ':' with its first four characters
                         // removed. Only the position and the quaternion are filled, and
                         // Instruction is not copied, unlike the base case.
-                        var tmpSplitEq = tmpSplit[0].Trim().Substring(4);
+                        var toolName = tmpSplit[0].Trim().Substring(4);
                         Point toolPoint = new Point();
-                        toolPoint.PointName = tmpSplitEq;
+                        toolPoint.PointName = toolName;
 
                         tmpSplit = toolLine.Split('=', ';');
                         if (tmpSplit.Count() > 1)
@@ -641,9 +636,9 @@ namespace PreProcessorAddon
                         var tmpBaseSplit = baseLine.Split(':');
                         // The base name is the text before ':' with its first four characters
                         // removed. The segment layout below is the same as for tools.
-                        var tmpBaseSplitEq = tmpBaseSplit[0].Trim().Substring(4);
+                        var baseName = tmpBaseSplit[0].Trim().Substring(4);
                         Point basePoint = new Point();
-                        basePoint.PointName = tmpBaseSplitEq;
+                        basePoint.PointName = baseName;
 
                         tmpBaseSplit = baseLine.Split('=', ';');
                         if (tmpBaseSplit.Count() > 1)
@@ -928,7 +923,6 @@ namespace PreProcessorAddon
                         returnList.Add(line);
                         break;
                     case StatementType.IHomeStatement:
-                        var tmpToolLineHome = inputList[i].Instruction;
                         //safe home position, using the name from the variables
                         line.StatementType = StatementType.IJointMotionStatement;
                         line.IsHomePoint = true;
@@ -1019,11 +1013,11 @@ namespace PreProcessorAddon
                 return;
             }
             Point point = statement.Points.First();
-            VisualComponents.Create3D.Matrix base1Matrix = new VisualComponents.Create3D.Matrix();
-            base1Matrix.Px = point.X;
-            base1Matrix.Py = point.Y;
-            base1Matrix.Pz = point.Z;
-            base1Matrix.SetQuaternion(new VisualComponents.Create3D.Vector3
+            VisualComponents.Create3D.Matrix baseMatrix = new VisualComponents.Create3D.Matrix();
+            baseMatrix.Px = point.X;
+            baseMatrix.Py = point.Y;
+            baseMatrix.Pz = point.Z;
+            baseMatrix.SetQuaternion(new VisualComponents.Create3D.Vector3
             {
                 X = point.Qx,
                 Y = point.Qy,
@@ -1040,11 +1034,11 @@ namespace PreProcessorAddon
             {
                 if (SelectedRobot.RobotController.Bases.Any(x => x.Name == baseName))
                 {
-                    var base1 = SelectedRobot.RobotController.Bases?.Where(x => x.Name == baseName).First();
-                    ((VisualComponents.Create3D.ISetBaseStatement)item).Base = base1;
+                    var baseFrame = SelectedRobot.RobotController.Bases?.Where(x => x.Name == baseName).First();
+                    ((VisualComponents.Create3D.ISetBaseStatement)item).Base = baseFrame;
                 }
             }
-            ((VisualComponents.Create3D.ISetBaseStatement)item).Position = base1Matrix;
+            ((VisualComponents.Create3D.ISetBaseStatement)item).Position = baseMatrix;
         }
 
         /// <summary>
@@ -1129,7 +1123,6 @@ namespace PreProcessorAddon
                 // already been captured.
                 if (statement.HasTool)
                 {
-                    var tmpTool = statement.ActiveTool;
                     if (statement.Points.Any(x => x.IsTool))
                     {
                         Point toolPoint = statement.Points.FirstOrDefault(x => x.IsTool);
@@ -1227,7 +1220,6 @@ namespace PreProcessorAddon
                 // item.
                 if (statement.HasTool)
                 {
-                    var tmpTool = statement.ActiveTool;
                     if (statement.Points.Any(x => x.IsTool))
                     {
                         Point toolPoint = statement.Points.FirstOrDefault(x => x.IsTool);
@@ -1297,11 +1289,11 @@ namespace PreProcessorAddon
                 return;
             }
             Point point = statement.Points.First();
-            VisualComponents.Create3D.Matrix tool1Matrix = new VisualComponents.Create3D.Matrix();
-            tool1Matrix.Px = point.X;
-            tool1Matrix.Py = point.Y;
-            tool1Matrix.Pz = point.Z;
-            tool1Matrix.SetQuaternion(new VisualComponents.Create3D.Vector3
+            VisualComponents.Create3D.Matrix toolMatrix = new VisualComponents.Create3D.Matrix();
+            toolMatrix.Px = point.X;
+            toolMatrix.Py = point.Y;
+            toolMatrix.Pz = point.Z;
+            toolMatrix.SetQuaternion(new VisualComponents.Create3D.Vector3
             {
                 X = point.Qx,
                 Y = point.Qy,
@@ -1318,11 +1310,11 @@ namespace PreProcessorAddon
             {
                 if (SelectedRobot.RobotController.Tools.Any(x => x.Name == toolName))
                 {
-                    var tool1 = SelectedRobot.RobotController.Tools?.Where(x => x.Name == toolName).First();
-                    ((VisualComponents.Create3D.ISetToolStatement)item).Tool = tool1;
+                    var tool = SelectedRobot.RobotController.Tools?.Where(x => x.Name == toolName).First();
+                    ((VisualComponents.Create3D.ISetToolStatement)item).Tool = tool;
                 }
             }
-            ((VisualComponents.Create3D.ISetToolStatement)item).Position = tool1Matrix;
+            ((VisualComponents.Create3D.ISetToolStatement)item).Position = toolMatrix;
         }
 
         /// <summary>
@@ -1449,47 +1441,43 @@ namespace PreProcessorAddon
 
         public string GetWhileCondition(string line)
         {
-            string returnValue = "True";
-            var splitDynamicVelocity = line.Trim().Split(';');
+            var lineParts = line.Trim().Split(';');
             // The first six characters are dropped, then the last two. "WHILE a <> 1 DO" becomes
             // "a != 1". Shorter lines throw ArgumentOutOfRangeException. Operators are replaced
             // only when spaces surround them, so a leading "NOT" stays as written.
-            string tempCondition = splitDynamicVelocity[0].Trim().Substring(6); // -> delete whilekeyword 
+            string conditionWithKeyword = lineParts[0].Trim().Substring(6); // -> delete whilekeyword 
             // avoid then at the end
-            string tmpCondition = tempCondition.Remove(tempCondition.Count() - 2).Trim();
+            string condition = conditionWithKeyword.Remove(conditionWithKeyword.Count() - 2).Trim();
             // convert some stuff
-            tmpCondition = tmpCondition.Replace(" AND ", " && ");
-            tmpCondition = tmpCondition.Replace(" and ", " && ");
-            tmpCondition = tmpCondition.Replace(" OR ", " || ");
-            tmpCondition = tmpCondition.Replace(" or ", " || ");
-            tmpCondition = tmpCondition.Replace(" NOT ", " ! ");
-            tmpCondition = tmpCondition.Replace(" not ", " ! ");
-            tmpCondition = tmpCondition.Replace(" <> ", " != ");
+            condition = condition.Replace(" AND ", " && ");
+            condition = condition.Replace(" and ", " && ");
+            condition = condition.Replace(" OR ", " || ");
+            condition = condition.Replace(" or ", " || ");
+            condition = condition.Replace(" NOT ", " ! ");
+            condition = condition.Replace(" not ", " ! ");
+            condition = condition.Replace(" <> ", " != ");
 
-            returnValue = tmpCondition;
-            return returnValue;
+            return condition;
         }
 
         public string GetIfCondition(string line)
         {
-            string returnValue = "True";
-            var splitDynamicVelocity = line.Trim().Split(';');
+            var lineParts = line.Trim().Split(';');
             // The first two characters are dropped, then the last four. "IF x AND y THEN" becomes
             // "x && y". Operators are replaced only when spaces surround them.
-            string tempCondition = splitDynamicVelocity[0].Trim().Substring(2).Trim(); // -> delete if keyword
+            string conditionWithKeyword = lineParts[0].Trim().Substring(2).Trim(); // -> delete if keyword
             // avoid then at the end
-            string tmpCondition = tempCondition.Remove(tempCondition.Count() - 4).Trim();
+            string condition = conditionWithKeyword.Remove(conditionWithKeyword.Count() - 4).Trim();
             // convert some stuff
-            tmpCondition = tmpCondition.Replace(" AND ", " && ");
-            tmpCondition = tmpCondition.Replace(" and ", " && ");
-            tmpCondition = tmpCondition.Replace(" OR ", " || ");
-            tmpCondition = tmpCondition.Replace(" or ", " || ");
-            tmpCondition = tmpCondition.Replace(" NOT ", " ! ");
-            tmpCondition = tmpCondition.Replace(" not ", " ! ");
-            tmpCondition = tmpCondition.Replace(" <> ", " != ");
+            condition = condition.Replace(" AND ", " && ");
+            condition = condition.Replace(" and ", " && ");
+            condition = condition.Replace(" OR ", " || ");
+            condition = condition.Replace(" or ", " || ");
+            condition = condition.Replace(" NOT ", " ! ");
+            condition = condition.Replace(" not ", " ! ");
+            condition = condition.Replace(" <> ", " != ");
 
-            returnValue = tmpCondition;
-            return returnValue;
+            return condition;
         }
 
         /// <summary>
@@ -1498,31 +1486,31 @@ namespace PreProcessorAddon
         /// </summary>
         public int SearchForEndWhile(List<Statement> listToSearch, int startIndex)
         {
-            int cntOfEndIfInInnerState = 0;
-            int indexOfStartEndWhileInOuterState = -1;
+            int nestedWhiles = 0;
+            int endWhileIndex = -1;
             for (int i = startIndex + 1; i < listToSearch.Count; i++)
             {
                 if (listToSearch[i].StatementType == StatementType.IEndWhileIf)
                 {
                     // end-statement -> if no more endif to pass -> endWhile of statement found
-                    if (cntOfEndIfInInnerState == 0)
+                    if (nestedWhiles == 0)
                     {
-                        indexOfStartEndWhileInOuterState = i;
+                        endWhileIndex = i;
                         break;
                     }
                     else
                     {
-                        cntOfEndIfInInnerState--;
+                        nestedWhiles--;
                     }
                 }
                 else if (listToSearch[i].StatementType == StatementType.IWhileStatement)
                 {
                     // inner while has a end
-                    cntOfEndIfInInnerState++;
+                    nestedWhiles++;
                 }
             }
 
-            return indexOfStartEndWhileInOuterState;
+            return endWhileIndex;
         }
 
         /// <summary>
@@ -1531,8 +1519,8 @@ namespace PreProcessorAddon
         /// </summary>
         public int SearchForElseOrEndIf(List<Statement> statementsToSort, bool Else, int startIndex)
         {
-            int cntOfEndIfInInnerState = 0;
-            int indexOfStartEndInOuterState = -1;
+            int nestedBlocks = 0;
+            int foundIndex = -1;
             if (Else)
             {
                 //Searching for Else
@@ -1541,20 +1529,20 @@ namespace PreProcessorAddon
                     if (statementsToSort[i].StatementType == StatementType.IIfStatement || statementsToSort[i].StatementType == StatementType.IWhileStatement)
                     {
                         // inner if or while has a end for that it doesnt count as inner else
-                        cntOfEndIfInInnerState++;
+                        nestedBlocks++;
                     }
                     else if (statementsToSort[i].StatementType == StatementType.IEndWhileIf)
                     {
                         // the if's own end comes before any else: there is none
-                        if (cntOfEndIfInInnerState == 0) break;
+                        if (nestedBlocks == 0) break;
                         // end-statement for inner if which doesnt need to be accounted
-                        cntOfEndIfInInnerState--;
+                        nestedBlocks--;
                     }
                     else if (statementsToSort[i].StatementType == StatementType.IElseStatement)
                     {
-                        if (cntOfEndIfInInnerState == 0)
+                        if (nestedBlocks == 0)
                         {
-                            indexOfStartEndInOuterState = i;
+                            foundIndex = i;
                             break;
                         }
                     }
@@ -1568,24 +1556,24 @@ namespace PreProcessorAddon
                     if (statementsToSort[i].StatementType == StatementType.IIfStatement || statementsToSort[i].StatementType == StatementType.IWhileStatement)
                     {
                         // inner if or while has a end for that it doesnt count as inner else
-                        cntOfEndIfInInnerState++;
+                        nestedBlocks++;
                     }
                     else if (statementsToSort[i].StatementType == StatementType.IEndWhileIf)
                     {
                         // end-statement for inner if which doesnt need to be accounted
-                        if (cntOfEndIfInInnerState == 0)
+                        if (nestedBlocks == 0)
                         {
-                            indexOfStartEndInOuterState = i;
+                            foundIndex = i;
                             break;
                         }
                         else
                         {
-                            cntOfEndIfInInnerState--;
+                            nestedBlocks--;
                         }
                     }
                 }
             }
-            return indexOfStartEndInOuterState;
+            return foundIndex;
         }
 
         /// <summary>
