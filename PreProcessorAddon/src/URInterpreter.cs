@@ -69,21 +69,19 @@ namespace PreProcessorAddon
             }
 
             //inputStatements holds all statements from all neccessary files
-            CombinedStatements = CreateCombinedStatements(InputStatements, "").ToList();
+            CombinedStatements = CreateCombinedStatements(InputStatements, "");
 
             if (!string.IsNullOrEmpty(RobotProgramData.ErrorMessage))
                 return false;
 
-            List<Statement> combinedRoutines = new List<Statement>();
-            combinedRoutines = CombinedStatements.ToList();
+            List<Statement> combinedRoutines = CombinedStatements.ToList();
 
             //Create from if-endif blocks which are the parents for the if condition.
             //shift it into the if statment
-            List<Statement> statementsWithIfStatements = new List<Statement>();
             // If blocks are nested before loops. AssignWhileStatements descends into the
             // ThenStatements and ElseStatements built here, and SearchForEndWhile relies on the if
             // end lines already being gone.
-            statementsWithIfStatements = AssignIfStatements(combinedRoutines).ToList();
+            List<Statement> statementsWithIfStatements = AssignIfStatements(combinedRoutines);
 
             if (!string.IsNullOrEmpty(RobotProgramData.ErrorMessage))
                 return false;
@@ -119,8 +117,7 @@ namespace PreProcessorAddon
             }
 
             //Clear File of Empty Lines and Build Statements if there are not empty
-            List<string> allLinesWithoutComments = new List<string>();
-            List<string> allLinesWithoutCommentsAndEmpty = new List<string>();
+            List<string> nonEmptyLines = new List<string>();
 
             foreach (string line in allLines)
             {
@@ -129,25 +126,23 @@ namespace PreProcessorAddon
                 string tempLine = line.Trim();
                 if (!string.IsNullOrEmpty(tempLine))
                 {
-                    allLinesWithoutCommentsAndEmpty.Add(tempLine);
+                    nonEmptyLines.Add(tempLine);
                 }
             }
 
             //for Lines which end with ()
-            if (allLinesWithoutCommentsAndEmpty.Count() > 1)
+            if (nonEmptyLines.Count() > 1)
             {
                 // A final line ending in "()", such as a closing "prog()", is dropped. A file with
                 // a single line keeps it.
-                if (allLinesWithoutCommentsAndEmpty[allLinesWithoutCommentsAndEmpty.Count() - 1].Trim().ToLower().EndsWith("()"))
+                if (nonEmptyLines[nonEmptyLines.Count() - 1].Trim().ToLower().EndsWith("()"))
                 {
-                    List<string> tempLines = allLinesWithoutCommentsAndEmpty.ToList();
-                    tempLines.RemoveAt(tempLines.Count() - 1);
-                    allLinesWithoutCommentsAndEmpty = tempLines.ToList();
+                    nonEmptyLines.RemoveAt(nonEmptyLines.Count() - 1);
                 }
             }
 
             //!!! ADD ALL Statements into the List !!!
-            foreach (string line in allLinesWithoutCommentsAndEmpty)
+            foreach (string line in nonEmptyLines)
             {
                 // The file path is passed as folderPath and loses its extension to give
                 // FolderPath.
@@ -345,8 +340,7 @@ namespace PreProcessorAddon
 
         public List<Statement> CreateCombinedStatements(List<Statement> statements, string nameOfRoutine = "")
         {
-            List<Statement> statementList = new List<Statement>();
-            statementList = statements.ToList();
+            List<Statement> statementList = statements.ToList();
 
             List<Statement> convertedStatements = new List<Statement>();
 
@@ -363,7 +357,6 @@ namespace PreProcessorAddon
                 }
 
                 statement.FolderPath = statementList[i].FolderPath;
-                string line = statementList[i].Instruction;
 
                 //---------Motion Statement---------
                 if (statementList[i].StatementType == StatementType.ILinearMotionStatement || statementList[i].StatementType == StatementType.IJointMotionStatement)
@@ -379,13 +372,13 @@ namespace PreProcessorAddon
                 {
                     statement.StatementType = StatementType.ISetDigitalOutputStatement;
                     string instruction = statementList[i].Instruction;
-                    string[] splitPointFormulation = instruction.Split(new char[] { '(', ')' });
-                    if (splitPointFormulation.Count() > 1)
+                    string[] splitAtBrackets = instruction.Split(new char[] { '(', ')' });
+                    if (splitAtBrackets.Count() > 1)
                     {
                         // "set_digital_out(0, True)" gives port 0 and value "True". The port must
                         // parse as an integer.
-                        string endPort = splitPointFormulation[1].Split(',')[0].Trim();   //gets the digital output port: 0 or 1
-                        string setOnOff = splitPointFormulation[1].Split(',')[1].Trim();    //gets If port is going High or Low
+                        string endPort = splitAtBrackets[1].Split(',')[0].Trim();   //gets the digital output port: 0 or 1
+                        string setOnOff = splitAtBrackets[1].Split(',')[1].Trim();    //gets If port is going High or Low
 
                         statement.Value = setOnOff;
                         statement.Port = int.Parse(endPort);
@@ -403,7 +396,7 @@ namespace PreProcessorAddon
                     // A call of the main routine's own header stops processing of the rest of this
                     // list, not just this line. The header is set when the main def is reached, so
                     // the check matches only calls after it.
-                    if (statementList[i].Instruction.ToString() == this.RobotProgramData.MainRoutine.Header + "()")  //to avoid calling the main again
+                    if (statementList[i].Instruction == this.RobotProgramData.MainRoutine.Header + "()")  //to avoid calling the main again
                     {
                         break;
                     }
@@ -436,7 +429,7 @@ namespace PreProcessorAddon
 
                         // The body is combined recursively under the routine's name, so variables
                         // set there get RoutineName and IsMain false.
-                        List<Statement> tempCallRoutine = CreateCombinedStatements(callRoutine, nameOfCallRoutine).ToList();
+                        List<Statement> tempCallRoutine = CreateCombinedStatements(callRoutine, nameOfCallRoutine);
                         foreach (Statement item in tempCallRoutine)
                         {
                             statement.InnerStatements.Add(item);
@@ -546,8 +539,8 @@ namespace PreProcessorAddon
                 else if (statementList[i].StatementType == StatementType.IWaitDigitalInputStatement)
                 {
                     statement.StatementType = StatementType.IWaitDigitalInputStatement;
-                    string intruction = statementList[i].Instruction;
-                    string[] instructionWithSplit = intruction.Split(new char[] { '(', ')' });
+                    string instruction = statementList[i].Instruction;
+                    string[] instructionWithSplit = instruction.Split(new char[] { '(', ')' });
                     // The port is the integer inside the parentheses. 'while not ...(n):' loops until
                     // the input is on, so it waits for "True"; 'while ...(n):' (two words) for "False".
                     int ioPortNr = 0;
@@ -555,7 +548,7 @@ namespace PreProcessorAddon
                     if (instructionWithSplit.Count() > 1)
                     {
                         ioPortNr = int.Parse(instructionWithSplit[1].Trim());
-                        string[] moreSpliting = intruction.Trim().Split(new char[] { ' ' });
+                        string[] moreSpliting = instruction.Trim().Split(new char[] { ' ' });
                         if (moreSpliting.Count() == 2)
                             value = "False";
                         else
@@ -677,10 +670,10 @@ namespace PreProcessorAddon
                     string headerString = statementList[i].Instruction;
                     // The message is the text inside the first pair of double quotes, so
                     // textmsg("hi") gives hi.
-                    string[] separatedByBraces = headerString.Split('"');
-                    if (separatedByBraces.Count() > 1)
+                    string[] separatedByQuotes = headerString.Split('"');
+                    if (separatedByQuotes.Count() > 1)
                     {
-                        string outputMessage = separatedByBraces[1];
+                        string outputMessage = separatedByQuotes[1];
                         statement.Instruction = outputMessage;
                     }
                     convertedStatements.Add(statement);
@@ -703,14 +696,14 @@ namespace PreProcessorAddon
         /// </summary>
         public int GetStartOfSubRoutineDefinition(string name)
         {
-            int tempVal = -1;
+            int index = -1;
             string start = "def " + name + "()" + ":";
-            int start1 = this.InputStatements.FindIndex(x => x.Instruction.StartsWith(start));
-            if (start1 > -1)
+            int defIndex = this.InputStatements.FindIndex(x => x.Instruction.StartsWith(start));
+            if (defIndex > -1)
             {
-                tempVal = start1;
+                index = defIndex;
             }
-            return tempVal;
+            return index;
         }
 
         /// <summary>
@@ -721,21 +714,20 @@ namespace PreProcessorAddon
         public int GetEndOfSubRoutineDefinition(int start, List<Statement> statements)
         {
             int index = -1;
-            int indexCount = 0;
+            int layer = 0;
 
             for (int i = start + 1; i < statements.Count; i++)
             {
-                string instruction = statements[i].Instruction;
                 if (statements[i].StatementType == StatementType.IEndStatement)
                 {
-                    if (indexCount == 0)
+                    if (layer == 0)
                     {
                         index = i;
                         break;
                     }
                     else
                     {
-                        indexCount = indexCount - 1;
+                        layer = layer - 1;
                     }
                 }
 
@@ -748,7 +740,7 @@ namespace PreProcessorAddon
                     statements[i].StatementType == StatementType.IWaitDigitalInputStatement
                     )
                 {
-                    indexCount = indexCount + 1;
+                    layer = layer + 1;
                 }
             }
 
@@ -762,31 +754,30 @@ namespace PreProcessorAddon
         /// </summary>
         public List<Statement> AssignIfStatements(List<Statement> statementsToSort)
         {
-            int elseIndex = -1;
+            int elseIfIndex = -1;
             List<Statement> statements = new List<Statement>();
             for (int i = 0; i < statementsToSort.Count(); i++)
             {
-                string instruction = statementsToSort[i].Instruction;
                 if (statementsToSort[i].StatementType == StatementType.IIfStatement)
                 {
-                    // elseIndex holds the first elif at this depth. elseIfItemIndex holds the else
-                    // at this depth, or the matching end when the search set IfWithoutElse. Both
-                    // are -1 when nothing is found.
-                    elseIndex = SearchForElseOrEndIf(statementsToSort, IfEnum.ElseIf, i); //-1 means no ElseIf Statment
-                    int elseIfItemIndex = SearchForElseOrEndIf(statementsToSort, IfEnum.Else, i);   //-1 means no else
+                    // Both searches stay at this depth. elseOrEndIndex holds the matching end
+                    // instead of an else when the search set IfWithoutElse. Both are -1 when
+                    // nothing is found.
+                    elseIfIndex = SearchForElseOrEndIf(statementsToSort, IfEnum.ElseIf, i); //-1 means no ElseIf Statment
+                    int elseOrEndIndex = SearchForElseOrEndIf(statementsToSort, IfEnum.Else, i);   //-1 means no else
                     // With no else, the then branch runs up to the first elif or the end, an elif
                     // becomes the else branch, and jumping i to the end skips the end line itself.
                     if (IfWithoutElse)
                     {
-                        if (elseIfItemIndex == -1)
+                        if (elseOrEndIndex == -1)
                         {
                             //error
                             this.RobotProgramData.ErrorMessage = Labels.ErrorDuringInterpretation + Labels.ErrorNoEndForIf;
                             break;
                         }
                         //add without else
-                        statements.Add(AddIfStatementToList(statementsToSort, i, elseIndex, elseIfItemIndex, elseIndex)); //-1 means no elseIf element
-                        i = elseIfItemIndex;
+                        statements.Add(AddIfStatementToList(statementsToSort, i, elseIfIndex, elseOrEndIndex, elseIfIndex)); //-1 means no elseIf element
+                        i = elseOrEndIndex;
                         continue;
                     }
 
@@ -797,10 +788,10 @@ namespace PreProcessorAddon
                         this.RobotProgramData.ErrorMessage = Labels.ErrorDuringInterpretation + Labels.ErrorNoEndForIf;
                         break;
                     }
-                    int elseIfPosition = elseIndex;
-                    elseIndex = -1;
+                    int elseIfPosition = elseIfIndex;
+                    elseIfIndex = -1;
                     //add
-                    statements.Add(AddIfStatementToList(statementsToSort, i, elseIfItemIndex, endIfItemIndex, elseIfPosition));
+                    statements.Add(AddIfStatementToList(statementsToSort, i, elseOrEndIndex, endIfItemIndex, elseIfPosition));
                     i = endIfItemIndex;
                     continue;
                 }
@@ -859,21 +850,21 @@ namespace PreProcessorAddon
                     // An elif becomes a nested if inside the else branch. The listed Statement
                     // object is changed in place, so "elif (x > 1):" becomes "if x > 1", and
                     // GetIfCondition strips the "if" again later.
-                    Statement myStm = list[elseIfPosition];
-                    myStm.StatementType = StatementType.IIfStatement;
+                    Statement elseIfStatement = list[elseIfPosition];
+                    elseIfStatement.StatementType = StatementType.IIfStatement;
 
-                    string cond = myStm.Instruction;
-                    string[] xvc = cond.Split(':');
+                    string cond = elseIfStatement.Instruction;
+                    string[] conditionParts = cond.Split(':');
                     // Substring(4) removes the "elif" keyword.
-                    myStm.Instruction = xvc[0].Substring(4).Trim();
-                    if (myStm.Instruction.StartsWith("(") && myStm.Instruction.EndsWith(")"))
+                    elseIfStatement.Instruction = conditionParts[0].Substring(4).Trim();
+                    if (elseIfStatement.Instruction.StartsWith("(") && elseIfStatement.Instruction.EndsWith(")"))
                     {
-                        myStm.Instruction = myStm.Instruction.Substring(1);
-                        myStm.Instruction = myStm.Instruction.Substring(0, myStm.Instruction.Length - 1);
+                        elseIfStatement.Instruction = elseIfStatement.Instruction.Substring(1);
+                        elseIfStatement.Instruction = elseIfStatement.Instruction.Substring(0, elseIfStatement.Instruction.Length - 1);
                     }
-                    myStm.Instruction = "if " + myStm.Instruction;
+                    elseIfStatement.Instruction = "if " + elseIfStatement.Instruction;
 
-                    tempStatements.Add(myStm);
+                    tempStatements.Add(elseIfStatement);
 
                     //elseif statements
                     for (int i = elseIfPosition + 1; i < endIfIndex + 1; i++)   //plus1 to add the endif point
@@ -1033,7 +1024,6 @@ namespace PreProcessorAddon
             int index = -1;
             for (int i = startIndex + 1; i < listToSearch.Count(); i++)
             {
-                string instruction = listToSearch[i].Instruction;
                 if (listToSearch[i].StatementType == StatementType.IEndStatement)
                 {
                     if (layer == 0)
@@ -1071,8 +1061,6 @@ namespace PreProcessorAddon
             int index = -1;
             for (int i = startIndex + 1; i < statementsToSort.Count(); i++)
             {
-                string instruction = statementsToSort[i].Instruction;
-
                 if (ifEnumType == IfEnum.ElseIf)
                 {
                     if (statementsToSort[i].StatementType == StatementType.IIfStatement ||
@@ -1193,7 +1181,6 @@ namespace PreProcessorAddon
                 if (currentPoint.IsRelative)
                 {
                     int unit_fac = 1000;
-                    var unit_fac_rad = 180.0 / Math.PI;
 
                     // Positions are scaled by 1000, so 0.25 becomes 250.
                     transformation.Px = currentPoint.X * unit_fac;
@@ -1204,15 +1191,15 @@ namespace PreProcessorAddon
                     // radians, and the vector divided by that length is the axis. For (0, 0,
                     // 1.5708) the axis is (0, 0, 1) and W is 90 degrees.
                     // A zero vector is no rotation, so the new matrix keeps its identity rotation.
-                    var roll_pitch_yaw_angle = Math.Sqrt((currentPoint.Qx * currentPoint.Qx) + (currentPoint.Qy * currentPoint.Qy) + (currentPoint.Qz * currentPoint.Qz));
+                    var rotationAngle = Math.Sqrt((currentPoint.Qx * currentPoint.Qx) + (currentPoint.Qy * currentPoint.Qy) + (currentPoint.Qz * currentPoint.Qz));
 
-                    if (roll_pitch_yaw_angle != 0)
+                    if (rotationAngle != 0)
                     transformation.SetAxisAngle(new Vector3()
                     {
-                        X = currentPoint.Qx / roll_pitch_yaw_angle,
-                        Y = currentPoint.Qy / roll_pitch_yaw_angle,
-                        Z = currentPoint.Qz / roll_pitch_yaw_angle,
-                        W = roll_pitch_yaw_angle * unit_fac_rad
+                        X = currentPoint.Qx / rotationAngle,
+                        Y = currentPoint.Qy / rotationAngle,
+                        Z = currentPoint.Qz / rotationAngle,
+                        W = rotationAngle * radToDegree
                     });
                 }
                 else
@@ -1224,29 +1211,28 @@ namespace PreProcessorAddon
                     // SetJointValues must run first. The pose copied here is the tool centre point
                     // for those joints, and the selected robot stays at them afterwards.
                     // RobotController must be an IServoController for the cast above.
-                    var tmModel = SelectedRobot.RobotController.ToolCenterPoint;
-                    transformation.Px = tmModel.Px;
-                    transformation.Py = tmModel.Py;
-                    transformation.Pz = tmModel.Pz;
+                    var toolCenterPoint = SelectedRobot.RobotController.ToolCenterPoint;
+                    transformation.Px = toolCenterPoint.Px;
+                    transformation.Py = toolCenterPoint.Py;
+                    transformation.Pz = toolCenterPoint.Pz;
 
-                    transformation.Ax = tmModel.Ax;
-                    transformation.Ay = tmModel.Ay;
-                    transformation.Az = tmModel.Az;
-                    transformation.Aw = tmModel.Aw;
+                    transformation.Ax = toolCenterPoint.Ax;
+                    transformation.Ay = toolCenterPoint.Ay;
+                    transformation.Az = toolCenterPoint.Az;
+                    transformation.Aw = toolCenterPoint.Aw;
 
-                    transformation.Nx = tmModel.Nx;
-                    transformation.Ny = tmModel.Ny;
-                    transformation.Nz = tmModel.Nz;
+                    transformation.Nx = toolCenterPoint.Nx;
+                    transformation.Ny = toolCenterPoint.Ny;
+                    transformation.Nz = toolCenterPoint.Nz;
 
-                    transformation.Ox = tmModel.Ox;
-                    transformation.Oy = tmModel.Oy;
-                    transformation.Oz = tmModel.Oz;
+                    transformation.Ox = toolCenterPoint.Ox;
+                    transformation.Oy = toolCenterPoint.Oy;
+                    transformation.Oz = toolCenterPoint.Oz;
                 }
 
                 // item must be an IJointMotionStatement; otherwise the as-cast yields null and
                 // this access throws.
-                var referenceDescription = (IVisualObject)(item as IJointMotionStatement).Positions[0];
-                referenceDescription.TransformationInReference = transformation;
+                (item as IJointMotionStatement).Positions[0].TransformationInReference = transformation;
 
                 // Speed and acceleration are divided by 2π and written only when non-zero, so a
                 // move without v= or a= keeps the statement's own values. v=1.05 gives 0.167.
@@ -1276,18 +1262,18 @@ namespace PreProcessorAddon
 
                 // Same rotation-vector conversion as the relative MoveJ above: the length is the
                 // angle and the normalised vector is the axis; a zero vector keeps the identity.
-                var roll_pitch_yaw_angle = Math.Sqrt((robotProgramPoint.Qx * robotProgramPoint.Qx) + (robotProgramPoint.Qy * robotProgramPoint.Qy) + (robotProgramPoint.Qz * robotProgramPoint.Qz));
+                var rotationAngle = Math.Sqrt((robotProgramPoint.Qx * robotProgramPoint.Qx) + (robotProgramPoint.Qy * robotProgramPoint.Qy) + (robotProgramPoint.Qz * robotProgramPoint.Qz));
 
-                if (roll_pitch_yaw_angle != 0)
+                if (rotationAngle != 0)
                 transformation.SetAxisAngle(new Vector3()
                 {
-                    X = robotProgramPoint.Qx / roll_pitch_yaw_angle,
-                    Y = robotProgramPoint.Qy / roll_pitch_yaw_angle,
-                    Z = robotProgramPoint.Qz / roll_pitch_yaw_angle,
-                    W = roll_pitch_yaw_angle * unit_fac_rad
+                    X = robotProgramPoint.Qx / rotationAngle,
+                    Y = robotProgramPoint.Qy / rotationAngle,
+                    Z = robotProgramPoint.Qz / rotationAngle,
+                    W = rotationAngle * unit_fac_rad
                 });
 
-                ((IVisualObject)(item as ILinearMotionStatement).Positions[0]).TransformationInReference = transformation;
+                (item as ILinearMotionStatement).Positions[0].TransformationInReference = transformation;
 
                 if (robotProgramPoint.VEL != 0)
                 {
