@@ -53,10 +53,10 @@ namespace PreProcessorAddon
                 // Removes the main file so it is not read a second time.
                 var other = Files.Except(main);
                 bool otherIsOk = true;
-                foreach (var different in other)
+                foreach (var file in other)
                 {
-                    if (different.FullName.ToLower().EndsWith(".jbi"))
-                        otherIsOk &= ExtractFiles(different.FullName, false);
+                    if (file.FullName.ToLower().EndsWith(".jbi"))
+                        otherIsOk &= ExtractFiles(file.FullName, false);
                 }
 
                 if (!mainIsOk || !otherIsOk)
@@ -75,16 +75,14 @@ namespace PreProcessorAddon
             AssignPointsToStatements();
 
             // Joint the JOB 
-            CombinedStatements = CreateCombinedStatements(InputStatements).ToList();
+            CombinedStatements = CreateCombinedStatements(InputStatements);
 
             if (!string.IsNullOrEmpty(RobotProgramData.ErrorMessage)) return false;
 
 
-            var tempStatements = new List<Statement>();
-            tempStatements = CombinedStatements.ToList();
+            var tempStatements = CombinedStatements.ToList();
 
-            var ifList = new List<Statement>();
-            ifList = AssignIfStatements(tempStatements);
+            var ifList = AssignIfStatements(tempStatements);
 
             if (!string.IsNullOrEmpty(RobotProgramData.ErrorMessage)) return false;
 
@@ -122,7 +120,6 @@ namespace PreProcessorAddon
             }
 
             var RoutineInput = new List<string>();
-            var RoutineStatements = new List<string>();
             bool flagNOP = false;
             string origin = "";
 
@@ -211,34 +208,33 @@ namespace PreProcessorAddon
             Point p = new Point();
 
             var list = line.Split(new char[] { '=' });
-            string pName = list[0].Trim();
-            p.PointName = pName;
+            p.PointName = list[0].Trim();
             p.RCONF = rconf;
             p.PointOrigin = origin;
 
             if (list.Count() > 1)
             {
-                var ponit = list[1].Split(',');
+                var values = list[1].Split(',');
 
-                if (postTypePulse && ponit.Count() > 5)
+                if (postTypePulse && values.Count() > 5)
                 {
                     p.PostTypePulse = true;
-                    p.E1 = double.Parse(ponit[0], CultureInfo.InvariantCulture);
-                    p.E2 = double.Parse(ponit[1], CultureInfo.InvariantCulture);
-                    p.E3 = double.Parse(ponit[2], CultureInfo.InvariantCulture);
-                    p.E4 = double.Parse(ponit[3], CultureInfo.InvariantCulture);
-                    p.E5 = double.Parse(ponit[4], CultureInfo.InvariantCulture);
-                    p.E6 = double.Parse(ponit[5], CultureInfo.InvariantCulture);
+                    p.E1 = double.Parse(values[0], CultureInfo.InvariantCulture);
+                    p.E2 = double.Parse(values[1], CultureInfo.InvariantCulture);
+                    p.E3 = double.Parse(values[2], CultureInfo.InvariantCulture);
+                    p.E4 = double.Parse(values[3], CultureInfo.InvariantCulture);
+                    p.E5 = double.Parse(values[4], CultureInfo.InvariantCulture);
+                    p.E6 = double.Parse(values[5], CultureInfo.InvariantCulture);
                 }
-                else if (ponit.Count() > 5)
+                else if (values.Count() > 5)
                 {
                     p.PostTypePulse = false;
-                    p.X = double.Parse(ponit[0], CultureInfo.InvariantCulture);
-                    p.Y = double.Parse(ponit[1], CultureInfo.InvariantCulture);
-                    p.Z = double.Parse(ponit[2], CultureInfo.InvariantCulture);
-                    p.Qx = double.Parse(ponit[3], CultureInfo.InvariantCulture);
-                    p.Qy = double.Parse(ponit[4], CultureInfo.InvariantCulture);
-                    p.Qz = double.Parse(ponit[5], CultureInfo.InvariantCulture);
+                    p.X = double.Parse(values[0], CultureInfo.InvariantCulture);
+                    p.Y = double.Parse(values[1], CultureInfo.InvariantCulture);
+                    p.Z = double.Parse(values[2], CultureInfo.InvariantCulture);
+                    p.Qx = double.Parse(values[3], CultureInfo.InvariantCulture);
+                    p.Qy = double.Parse(values[4], CultureInfo.InvariantCulture);
+                    p.Qz = double.Parse(values[5], CultureInfo.InvariantCulture);
                 }
             }
             return p;
@@ -295,8 +291,7 @@ namespace PreProcessorAddon
         /// </summary>
         public List<Statement> CreateCombinedStatements(List<Statement> statements, string nameOfRoutine = "")
         {
-            var tempStatements = new List<Statement>();
-            tempStatements = statements.ToList();
+            var tempStatements = statements.ToList();
 
             var ListOfStatements = new List<Statement>();
             int numberOfInstructions = tempStatements.Count();
@@ -395,7 +390,7 @@ namespace PreProcessorAddon
                                     tempStatementList.Add(InputStatements[i]);
                                 }
 
-                                var calledSubstatements = CreateCombinedStatements(tempStatementList, calledSubName).ToList();
+                                var calledSubstatements = CreateCombinedStatements(tempStatementList, calledSubName);
                                 foreach(var calledStatement in calledSubstatements)
                                 {
                                     item.InnerStatements.Add(calledStatement);
@@ -435,10 +430,10 @@ namespace PreProcessorAddon
                             {
                                 // Keeps the third word after its first four characters; a shorter
                                 // word throws.
-                                string baseName = toolSplit[2].Trim().Substring(4);
+                                string toolName = toolSplit[2].Trim().Substring(4);
 
                                 var toolPoint = new Point();
-                                toolPoint.PointName = baseName;
+                                toolPoint.PointName = toolName;
                                 var pointSplit = toolSplit[3].Split(new char[] { ',' });
                                 if (pointSplit.Count() > 5)
                                 {
@@ -502,10 +497,10 @@ namespace PreProcessorAddon
 
                             // "TIMER T=1.50" keeps "1.50" as text; without "=" the instruction
                             // stays empty.
-                            var instr = tempStatements[instructionCount].Instruction.Split(new char[] {'='});
-                            if(instr.Count() > 1)
+                            var delaySplit = tempStatements[instructionCount].Instruction.Split(new char[] {'='});
+                            if(delaySplit.Count() > 1)
                             {
-                                string delayTime = instr[1].Trim();
+                                string delayTime = delaySplit[1].Trim();
                                 item.Instruction = delayTime;
                             }
                             ListOfStatements.Add(item);
@@ -697,18 +692,17 @@ namespace PreProcessorAddon
                 if (statementsToSort[i].StatementType == StatementType.IIfStatement)
                 {
                     // With the flag true the search returns the matching ELSE index and with false
-                    // the matching ENDIF index. So endif holds the ELSE position and elsee the
-                    // ENDIF position, which is the order AddIfStatementToList expects.
-                    int endif = SearchForElseOrEndIf(statementsToSort, true, i);
-                    int elsee = SearchForElseOrEndIf(statementsToSort, false, i);
+                    // the matching ENDIF index.
+                    int elseIndex = SearchForElseOrEndIf(statementsToSort, true, i);
+                    int endIfIndex = SearchForElseOrEndIf(statementsToSort, false, i);
                     // Every IF needs both an ELSE and an ENDIF at its own nesting level. An IF
                     // without ELSE gets -1 here and stops the conversion with an error.
-                    if (endif > 0 && elsee > 0)
+                    if (elseIndex > 0 && endIfIndex > 0)
                     {
-                        newStatementList.Add(AddIfStatementToList(statementsToSort, i, endif, elsee));
+                        newStatementList.Add(AddIfStatementToList(statementsToSort, i, elseIndex, endIfIndex));
                         // Jumps to the ENDIF index; the loop increment then resumes after it, so
                         // the block's inner lines are not visited again at this level.
-                        i = elsee; //Skip to the endif
+                        i = endIfIndex; //Skip to the endif
                     }
                     else
                     {
@@ -742,21 +736,21 @@ namespace PreProcessorAddon
             ifStatement.StatementType = StatementType.IIfStatement;
             ifStatement.Instruction = GetIfCondition(list[startIndex].Instruction);
 
-            var ThenStatementList = new List<Statement>();
+            var branchStatements = new List<Statement>();
             for (var i = startIndex + 1; i < elseIndex; i++)
             {
-                ThenStatementList.Add(list[i]);
+                branchStatements.Add(list[i]);
             }
-            ifStatement.ThenStatements = AssignIfStatements(ThenStatementList);
+            ifStatement.ThenStatements = AssignIfStatements(branchStatements);
 
             // Clearing is possible because AssignIfStatements has already built a new list from
             // these entries.
-            ThenStatementList.Clear();
+            branchStatements.Clear();
             for (var i = elseIndex + 1; i < endIfIndex; i++)
             {
-                ThenStatementList.Add(list[i]);
+                branchStatements.Add(list[i]);
             }
-            ifStatement.ElseStatements = AssignIfStatements(ThenStatementList);
+            ifStatement.ElseStatements = AssignIfStatements(branchStatements);
 
             return ifStatement;
         }
@@ -835,25 +829,21 @@ namespace PreProcessorAddon
         /// <returns></returns>
         public string GetWhileCondition(string line)
         {
-            string whileCondition = "True";
-
             // Drops the first six characters, e.g. "WHILE A AND B" gives "A && B". Lines shorter
             // than six characters throw. Operators are replaced only with a space on both sides
             // and only in all upper or all lower case.
-            string templine = line.Substring(6).Trim();
+            string condition = line.Substring(6).Trim();
 
             // Yasakwa / Robotstudio
-            templine = templine.Replace(" AND ", " && ");
-            templine = templine.Replace(" and ", " && ");
-            templine = templine.Replace(" OR ", " || ");
-            templine = templine.Replace(" or ", " || ");
-            templine = templine.Replace(" NOT ", " ! ");
-            templine = templine.Replace(" not ", " ! ");
-            templine = templine.Replace(" <> ", " != ");
+            condition = condition.Replace(" AND ", " && ");
+            condition = condition.Replace(" and ", " && ");
+            condition = condition.Replace(" OR ", " || ");
+            condition = condition.Replace(" or ", " || ");
+            condition = condition.Replace(" NOT ", " ! ");
+            condition = condition.Replace(" not ", " ! ");
+            condition = condition.Replace(" <> ", " != ");
 
-            whileCondition = templine;
-
-            return whileCondition;
+            return condition;
         }
         /// <summary>
         /// Converts the if condition to the robotstudio format
@@ -865,29 +855,26 @@ namespace PreProcessorAddon
             // Example: "IF A <> 1 THEN 'check" is cut at the apostrophe, loses its last four and
             // first two characters, and becomes "A != 1". The line must start with IF and end with
             // THEN before any comment. "A<>1" without spaces is not converted.
-            string ifCondition = "True";
 
             //Remove comment from ifcondition
-            string templine = line.Split('\'')[0].Trim();
+            string withoutComment = line.Split('\'')[0].Trim();
 
             //Remove then from ifcondition
-            string templine2 = templine.Remove(templine.Count() - 4).Trim();
+            string withoutThen = withoutComment.Remove(withoutComment.Count() - 4).Trim();
 
             //Remove if from ifcondition
-            string templine3 = templine2.Substring(2).Trim();
+            string condition = withoutThen.Substring(2).Trim();
           
             // Yasakwa / Robotstudio
-            templine3 = templine3.Replace(" AND ", " && ");
-            templine3 = templine3.Replace(" and ", " && ");
-            templine3 = templine3.Replace(" OR ", " || ");
-            templine3 = templine3.Replace(" or ", " || ");
-            templine3 = templine3.Replace(" NOT ", " ! ");
-            templine3 = templine3.Replace(" not ", " ! ");
-            templine3 = templine3.Replace(" <> ", " != ");
+            condition = condition.Replace(" AND ", " && ");
+            condition = condition.Replace(" and ", " && ");
+            condition = condition.Replace(" OR ", " || ");
+            condition = condition.Replace(" or ", " || ");
+            condition = condition.Replace(" NOT ", " ! ");
+            condition = condition.Replace(" not ", " ! ");
+            condition = condition.Replace(" <> ", " != ");
 
-            ifCondition = templine3;
-
-            return ifCondition;
+            return condition;
         }
         /// <summary>
         /// Inner WHILE lines raise the depth and each end-of-while lowers it; the first one at
@@ -895,25 +882,25 @@ namespace PreProcessorAddon
         /// </summary>
         public int SearchForEndWhile(List<Statement> listToSearch, int startIndex)
         {
-            int endWhileIfDeep = 0;
+            int depth = 0;
             int endWhileIndex = -1;
             for (int i = (startIndex + 1); i < listToSearch.Count; i++)
             {
                 if (listToSearch[i].StatementType == StatementType.IEndWhileStatement)
                 {
-                    if (endWhileIfDeep == 0)
+                    if (depth == 0)
                     {
                         endWhileIndex = i;
                         break;
                     }
                     else
                     {
-                        endWhileIfDeep--;
+                        depth--;
                     }
                 }
                 else if (listToSearch[i].StatementType == StatementType.IWhileStatement)
                 {
-                    endWhileIfDeep++;
+                    depth++;
                 }
             }
 
@@ -925,7 +912,7 @@ namespace PreProcessorAddon
             // Nested IF lines raise the depth and ENDIF lines lower it, so only an ELSE or ENDIF
             // at depth 0 belongs to the IF at startIndex. Example: IF(0) IF(1) ELSE(2) ENDIF(3)
             // ELSE(4) ENDIF(5) yields ELSE 4 and ENDIF 5. Returns -1 when nothing matches.
-            int endWhileIfDeep = 0;
+            int depth = 0;
             int index = -1;
             for (int i = (startIndex + 1); i < statementsToSort.Count; i++)
             {
@@ -933,19 +920,19 @@ namespace PreProcessorAddon
                 {
                     if (statementsToSort[i].StatementType == StatementType.IIfStatement)
                     {
-                        endWhileIfDeep++;
+                        depth++;
                     }
                     else
                     {
                         if (statementsToSort[i].StatementType == StatementType.IEndIfStatement)
                         {
-                            endWhileIfDeep--;
+                            depth--;
                         }
                         else
                         {
                             if (statementsToSort[i].StatementType == StatementType.IElseStatement)
                             {
-                                if (endWhileIfDeep == 0)
+                                if (depth == 0)
                                 {
                                     index = i;
                                     break;
@@ -958,20 +945,20 @@ namespace PreProcessorAddon
                 {
                     if (statementsToSort[i].StatementType == StatementType.IIfStatement)
                     {
-                        endWhileIfDeep++;
+                        depth++;
                     }
                     else
                     {
                         if (statementsToSort[i].StatementType == StatementType.IEndIfStatement)
                         {
-                            if (endWhileIfDeep == 0)
+                            if (depth == 0)
                             {
                                 index = i;
                                 break;
                             }
                             else
                             {
-                                endWhileIfDeep--;
+                                depth--;
                             }
                         }
                     }
@@ -1028,8 +1015,7 @@ namespace PreProcessorAddon
                 return;
             }
 
-            var allMotionCommands = statement.Instruction;
-            var instr = allMotionCommands.Split(new char[] { ' ' });
+            var instr = statement.Instruction.Split(new char[] { ' ' });
 
             string speed = "0";
             // Values come from space-separated words, taking the text after their last "=". For
@@ -1103,21 +1089,21 @@ namespace PreProcessorAddon
                 };
 
                 (SelectedRobot.RobotController as IServoController).SetJointValues(j);
-                var temp = SelectedRobot.RobotController.ToolCenterPoint;
+                var toolCenterPoint = SelectedRobot.RobotController.ToolCenterPoint;
                 var ToolMatrix = new Matrix()
                 {
-                    Px = temp.Px,
-                    Py = temp.Py,
-                    Pz = temp.Pz,
-                    Ax = temp.Ax,
-                    Ay = temp.Ay,
-                    Az = temp.Az,
-                    Nx = temp.Nx,
-                    Ny = temp.Ny,
-                    Nz = temp.Nz,
-                    Ox = temp.Ox,
-                    Oy = temp.Oy,
-                    Oz = temp.Oz,
+                    Px = toolCenterPoint.Px,
+                    Py = toolCenterPoint.Py,
+                    Pz = toolCenterPoint.Pz,
+                    Ax = toolCenterPoint.Ax,
+                    Ay = toolCenterPoint.Ay,
+                    Az = toolCenterPoint.Az,
+                    Nx = toolCenterPoint.Nx,
+                    Ny = toolCenterPoint.Ny,
+                    Nz = toolCenterPoint.Nz,
+                    Ox = toolCenterPoint.Ox,
+                    Oy = toolCenterPoint.Oy,
+                    Oz = toolCenterPoint.Oz,
                 };
                 (item as IPositionStatement).Positions[0].TransformationInReference = ToolMatrix;
             }
@@ -1173,8 +1159,8 @@ namespace PreProcessorAddon
             {
                 if (SelectedRobot.RobotController.Tools.Any(x => x.Name == frameName))
                 {
-                    var selUserFrame = SelectedRobot.RobotController.Tools.Where(x => x.Name == frameName).First();
-                    (item as ISetToolStatement).Tool = selUserFrame;
+                    var selectedTool = SelectedRobot.RobotController.Tools.Where(x => x.Name == frameName).First();
+                    (item as ISetToolStatement).Tool = selectedTool;
                 }
             }
             (item as ISetToolStatement).Position = GetMatrix(tool);
