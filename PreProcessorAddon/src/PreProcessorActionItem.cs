@@ -24,12 +24,12 @@ namespace PreProcessorAddon
         /// </summary>
         public override void Execute()
         {
-            IDockableScreen pp = (from n in windowManager.DockPanels
+            IDockableScreen panel = (from n in windowManager.DockPanels
                                   where n.PanelId == "PreProcessorView"
                                   select n).First();
 
-            if (pp.IsVisible) windowManager.SetScreenVisibility(pp, false);
-            else windowManager.SetScreenVisibility(pp, true);
+            if (panel.IsVisible) windowManager.SetScreenVisibility(panel, false);
+            else windowManager.SetScreenVisibility(panel, true);
         }
     }
 }

@@ -558,7 +558,7 @@ namespace PreProcessorAddon
                         // flags as possibly text, starts at 0.0 instead of that text.
                         if (element.Type != "string" && element.Type != "bool" && PropertyToInputType.CheckIfValueCouldBeString(element.Value))
                         {
-                            property.Value = (double)0.0;
+                            property.Value = 0.0;
                         }
                         else
                         {
@@ -588,7 +588,7 @@ namespace PreProcessorAddon
                     var property = routine.Properties.Last();
                     if (element.Type != "string" && element.Type != "bool" && PropertyToInputType.CheckIfValueCouldBeString(element.Value))
                     {
-                        property.Value = (double)0.0;
+                        property.Value = 0.0;
                     }
                     else
                     {
@@ -614,8 +614,8 @@ namespace PreProcessorAddon
             var mainRoutine = program.MainRoutine;
             if (variableList.Any(x => !x.TargetIsGlobal && x.IsMain == true))
             {
-                List<Variable> variablesTargetBase = variableList.Where(x => !x.TargetIsGlobal && x.IsMain == true).ToList();
-                AddRoutineVariables(variablesTargetBase, mainRoutine);
+                List<Variable> variablesTargetMain = variableList.Where(x => !x.TargetIsGlobal && x.IsMain == true).ToList();
+                AddRoutineVariables(variablesTargetMain, mainRoutine);
             }
             foreach (var routine in program.Routines)
             {
@@ -703,13 +703,13 @@ namespace PreProcessorAddon
                 {
                     // A routine body is not inside any enclosing while, so the flag is off while
                     // the body is filled and restored afterwards.
-                    var old = whileIsActive;
+                    var outerWhileIsActive = whileIsActive;
                     whileIsActive = false;
                     foreach (Statement innerStatement in statement.InnerStatements)
                     {
                         AddStatement(innerStatement, routine, robotProgramData);
                     }
-                    whileIsActive = old;
+                    whileIsActive = outerWhileIsActive;
                 }
             }
             else if (statementType == StatementType.IReturnStatement)
@@ -794,8 +794,7 @@ namespace PreProcessorAddon
                 {
                     // Globals are recognised from the main routine's variable list, even when
                     // scope is a called routine.
-                    var currentRoutine = robotProgramData.MainRoutine;
-                    var variables = currentRoutine.Variables;
+                    var variables = robotProgramData.MainRoutine.Variables;
                     Type type = StatementToInputType.GetInputType(statementType);
                     scope.AddStatement(type);
                     var addedStatement = scope.Statements.Last();
@@ -805,8 +804,7 @@ namespace PreProcessorAddon
                     // "GLOBAL::count".
                     if (target.ToLower().StartsWith("global "))
                     {
-                        string newTarget = target.Substring(6).Trim();
-                        target = "GLOBAL::" + newTarget;
+                        target = "GLOBAL::" + target.Substring(6).Trim();
                     }
                     else if (variables.Any(x => x.Name == target))
                     {
@@ -934,8 +932,7 @@ namespace PreProcessorAddon
         {
             System.Windows.Forms.OpenFileDialog openFileDialog = new System.Windows.Forms.OpenFileDialog();
             openFileDialog.InitialDirectory = selectedFolderPath;
-            string filter = "DAT|*.DAT|DAT|*.dat";
-            openFileDialog.Filter = filter;
+            openFileDialog.Filter = "DAT|*.DAT|DAT|*.dat";
             System.Windows.Forms.DialogResult result = openFileDialog.ShowDialog();
             if (result != System.Windows.Forms.DialogResult.Cancel)
             {
@@ -1242,8 +1239,7 @@ namespace PreProcessorAddon
                         if (BoolVariables.Keys.Any(x => x == name))
                         {
                             var keyValue = BoolVariables.Where(x => x.Key == name).First();
-                            bool v = keyValue.Value;
-                            value = v.ToString();
+                            value = keyValue.Value.ToString();
                         }
 
                     }
@@ -1253,8 +1249,7 @@ namespace PreProcessorAddon
                         if (IntVariables.Keys.Any(x => x == name))
                         {
                             var keyValue = IntVariables.Where(x => x.Key == name).First();
-                            int v = keyValue.Value;
-                            value = v.ToString();
+                            value = keyValue.Value.ToString();
                         }
                     }
                     break;
@@ -1263,8 +1258,7 @@ namespace PreProcessorAddon
                         if (DoubleVariables.Keys.Any(x => x == name))
                         {
                             var keyValue = DoubleVariables.Where(x => x.Key == name).First();
-                            double v = keyValue.Value;
-                            value = v.ToString();
+                            value = keyValue.Value.ToString();
                         }
                     }
                     break;
